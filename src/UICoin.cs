@@ -4,7 +4,6 @@ using TelneRen.Pooling;
 using TelneRen.Utils;
 using DG.Tweening;
 using UnityEngine.EventSystems;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// Pooled coin icon whose look is restored on every spawn from the pool.

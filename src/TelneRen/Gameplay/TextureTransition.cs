@@ -76,7 +76,7 @@ namespace TelneRen.Gameplay
 
 		public override IEnumerator TransitionOut()
 		{
-			transitionMaterial.SetTexture("_TransitionTex", transitionInTexture);
+			transitionMaterial.SetTexture("_TransitionTex", transitionOutTexture);
 			if (transitionInColor != transitionOutColor)
 				StartCoroutine(TransitionColor(transitionOutDuration, transitionInColor, transitionOutColor));
 
