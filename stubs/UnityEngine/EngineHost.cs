@@ -143,8 +143,16 @@ namespace UnityEngine
 
         private static void RunCoroutines(bool endOfFrame)
         {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (c.Ready(endOfFrame)) c.Advance();
+            for (bool progressed = true; progressed;)
+            {
+                progressed = false;
+                foreach (Coroutine c in coroutines.ToArray())
+                {
+                    if (!c.Ready(endOfFrame)) continue;
+                    c.Advance();
+                    progressed = true;
+                }
+            }
             coroutines.RemoveAll(c => c.done);
         }
 

@@ -104,11 +104,12 @@ namespace UnityEngine
         {
             if (done || atEndOfFrame != endOfFrame) return false;
             if (endOfFrame) return EngineHost.frameCount >= yieldFrame;
+            // A coroutine waiting on another goes on in the pass where that one ends.
+            if (waitingFor is Coroutine c) return c.done;
             if (EngineHost.frameCount <= yieldFrame) return false;
             switch (waitingFor)
             {
                 case WaitForSeconds _: return Time.timeAsDouble >= resumeTime;
-                case Coroutine c: return c.done;
                 case AsyncOperation op: return op.isDone;
                 case CustomYieldInstruction y: return !y.keepWaiting;
                 default: return true;

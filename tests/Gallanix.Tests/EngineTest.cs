@@ -40,6 +40,9 @@ namespace Gallanix.Tests
             return component;
         }
 
+        protected static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
+            Assert.True(Vector3.Distance(expected, actual) <= tolerance, $"Expected {expected}, got {actual}");
+
         protected static AudioClip Clip(string name, float seconds) =>
             AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
     }
