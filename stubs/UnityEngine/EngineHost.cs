@@ -59,6 +59,7 @@ namespace UnityEngine
                     Call(mb, "Start");
                 }
                 Broadcast("FixedUpdate");
+                Physics.Simulate(EngineHost.deltaTime);
                 Broadcast("Update");
                 RunCoroutines(false);
                 RunInvokes();

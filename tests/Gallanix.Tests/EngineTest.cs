@@ -23,6 +23,7 @@ namespace Gallanix.Tests
         protected EngineTest()
         {
             EngineHost.Reset();
+            PlayerPrefs.DeleteAll();
         }
 
         /// <summary>
