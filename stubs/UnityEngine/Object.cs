@@ -125,7 +125,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent req in type.GetCustomAttributes<RequireComponent>(true))
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
+                    if (t != null && !t.IsAbstract && GetComponent(t) == null) AddComponent(t);
 
             if (type == typeof(RectTransform) && transformComponent != null && !(transformComponent is RectTransform))
                 return Transform.Upgrade(this);

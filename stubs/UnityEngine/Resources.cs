@@ -157,7 +157,7 @@ namespace UnityEngine
             if (type == typeof(AudioClip)) return AudioClip.Create(path, 1000, 1, 1000, false);
             if (typeof(Texture).IsAssignableFrom(type) && !typeof(RenderTexture).IsAssignableFrom(type))
             {
-                var texture = (Texture)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture) : type, true);
+                Texture texture = type == typeof(Texture) ? new Texture() : new Texture2D(1, 1);
                 texture.name = path;
                 return texture;
             }

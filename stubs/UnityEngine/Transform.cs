@@ -113,11 +113,11 @@ namespace UnityEngine
             return null;
         }
 
-        public void SetAsLastSibling()
+        public void SetSiblingIndex(int index)
         {
             if (parentValue == null) return;
             parentValue.children.Remove(this);
-            parentValue.children.Add(this);
+            parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
         }
 
         internal virtual void CopyTo(Transform target)

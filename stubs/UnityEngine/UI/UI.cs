@@ -28,8 +28,11 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         [System.NonSerialized] private Coroutine fade;
+        private Material materialValue;
 
         public virtual Color color { get; set; } = Color.white;
+        /// <summary>Never null, as Unity falls back to the default UI material.</summary>
+        public Material material { get => materialValue ??= new Material(Shader.Find("UI/Default")); set => materialValue = value; }
         public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
 
         public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
@@ -135,5 +138,34 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction<T0> call) => listeners -= call;
         public void RemoveAllListeners() => listeners = null;
         public void Invoke(T0 arg0) => listeners?.Invoke(arg0);
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+        public Texture mainTexture => texture;
+    }
+
+    public class GridLayoutGroup : MonoBehaviour
+    {
+        public enum Constraint
+        {
+            Flexible,
+            FixedColumnCount,
+            FixedRowCount
+        }
+
+        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+        public Vector2 spacing { get; set; }
+        public Constraint constraint { get; set; }
+    }
+
+    public static class LayoutUtility
+    {
+        /// <summary>No layout elements here: an item prefers the width it has.</summary>
+        public static float GetPreferredWidth(RectTransform rect) => rect.rect.width;
     }
 }

@@ -1,0 +1,15 @@
+/// <summary>
+/// The message on which an ActionEvent runs its action.
+/// </summary>
+public enum ActionTrigger
+{
+	OnStart,
+	OnEnable,
+	OnClick,
+	OnDoubleClick,
+	OnPress,
+	OnRelease,
+	OnTriggerEnter,
+	OnHoverEnter,
+	OnHoverExit
+}

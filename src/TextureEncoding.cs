@@ -1,0 +1,8 @@
+/// <summary>
+/// Image format a texture is encoded to when saved.
+/// </summary>
+public enum TextureEncoding
+{
+	JPG,
+	PNG
+}
