@@ -6,7 +6,6 @@ using TelneRen.Pooling;
 using TelneRen.Utils;
 using DG.Tweening;
 using UnityEngine.EventSystems;
-using UnityEngine.UI.Extensions;
 using Gallanix.LabSystem;
 
 /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Resources, PlayerPrefs and JsonUtility.
 // Resources reads files under Resources/ beside the running assembly: path.json holding
-// {"type": "Full.Class.Name", ...fields} is an asset (a ScriptableObject named after its file); one
+// {"type": "Full.Class.Name", ...fields} is an asset (a ScriptableObject named after its file; an
+// asset with a field named type gives its class as "$type"); one
 // holding {"name", "tag", "active", "components": [{"type", ...}], "children": [...]} is a prefab;
 // any other file is a TextAsset. In an asset a field of an asset type holds that asset's Resources
 // path; in a prefab a reference into the prefab holds the path from its root ("Window/Message");
@@ -63,7 +64,9 @@ namespace UnityEngine
             var json = JObject.Parse(File.ReadAllText(file));
             if (json["components"] == null)
             {
-                var asset = (Object)Activator.CreateInstance(FindType((string)json["type"]), true);
+                JToken typeName = json["$type"] ?? json["type"];
+                typeName.Parent.Remove();
+                var asset = (Object)Activator.CreateInstance(FindType((string)typeName), true);
                 asset.name = Path.GetFileName(path);
                 loaded[path] = asset;
                 Populate(asset, json, null);
@@ -112,7 +115,7 @@ namespace UnityEngine
         {
             foreach (JProperty property in json.Properties())
             {
-                if (property.Name == "type") continue;
+                if (property.Name == "type" && target is Component) continue;
                 if (property.Name == "enabled" && target is Behaviour b) { b.enabled = (bool)property.Value; continue; }
                 FieldInfo field = null;
                 for (Type t = target.GetType(); t != null && field == null; t = t.BaseType)

@@ -137,9 +137,7 @@ namespace Gallanix.LabSystem
             // fighting.
             DOTween.Kill(panelArrows);
             panelArrows.DOLocalRotate(new Vector3(0, 0, 180f), 0.5f).SetEase(Ease.OutExpo);
-            // Hide plays showSFX and Show plays hideSFX; the clips are crossed relative to their
-            // names.
-            CachedAudioSource.Play(showSFX);
+            CachedAudioSource.Play(hideSFX);
         }
 
         public void Show()
@@ -150,7 +148,7 @@ namespace Gallanix.LabSystem
             CachedRectTransform.DOAnchorPosY(0, 0.5f).SetEase(Ease.OutExpo);
             DOTween.Kill(panelArrows);
             panelArrows.DOLocalRotate(new Vector3(0, 0, 0), 0.5f).SetEase(Ease.OutExpo);
-            CachedAudioSource.Play(hideSFX);
+            CachedAudioSource.Play(showSFX);
         }
 
         private void OnProductsUpdated(Dictionary<ProductData, int> productDict)

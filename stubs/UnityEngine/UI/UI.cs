@@ -59,6 +59,11 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
     }
 
+    public class Text : Graphic
+    {
+        public string text { get; set; } = "";
+    }
+
     public class Selectable : MonoBehaviour
     {
         public bool interactable { get; set; } = true;

@@ -1,0 +1,14 @@
+namespace Gallanix.LabSystem
+{
+    public class EnemyProductData : ProductData
+    {
+        public enum Category
+        {
+            NORMAL,
+            ASTONISHMENT,
+            RUN
+        }
+
+        public Category category;
+    }
+}
