@@ -93,11 +93,15 @@ namespace UnityEngine
         /// <summary>Destroys every object, persistent ones too, and clears the engine's statics.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
+            // What OnDisable or OnDestroy makes while the rest goes is destroyed in the next pass.
+            for (int pass = 0; pass < 5 && objects.Count > 0; pass++)
             {
-                if (go.destroyed || go.transform.parent != null) continue;
-                try { DestroyNow(go); }
-                catch (Exception e) { Console.WriteLine("Reset: " + e.Message); }
+                foreach (GameObject go in objects.ToArray())
+                {
+                    if (go.destroyed || go.transform.parent != null) continue;
+                    try { DestroyNow(go); }
+                    catch (Exception e) { Console.WriteLine("Reset: " + e.Message); }
+                }
             }
             objects.Clear();
             coroutines.Clear();

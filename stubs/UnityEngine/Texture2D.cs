@@ -1,7 +1,7 @@
 // Stand-in for Unity's Texture2D and WWW. A texture holds RGBA pixels, row 0 at the bottom as in
 // Unity, and really encodes and decodes PNG and JPG through StbImageSharp and StbImageWriteSharp.
-// WWW fetches a file:// URL (read at once) or an http:// one (in the background); it is a yield
-// instruction that ends when the request is done.
+// WWW fetches a file:// URL (read at once) or an http:// one, or posts a WWWForm, really and in the
+// background; it is a yield instruction that ends when the request is done.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -84,10 +84,20 @@ namespace UnityEngine
         }
     }
 
+    public class WWWForm
+    {
+        internal readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>> fields =
+            new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) => fields.Add(new System.Collections.Generic.KeyValuePair<string, string>(fieldName, value));
+        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
+    }
+
     public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly Task<byte[]> request;
-        private static readonly HttpClient client = new HttpClient();
+        /// <summary>Each request has a connection of its own, as Unity's WWW.</summary>
+        private static readonly HttpClient client = new HttpClient { DefaultRequestHeaders = { ConnectionClose = true } };
 
         public WWW(string url)
         {
@@ -97,11 +107,26 @@ namespace UnityEngine
                 : client.GetByteArrayAsync(url);
         }
 
+        /// <summary>Posts the form's fields, url-encoded.</summary>
+        public WWW(string url, WWWForm form)
+        {
+            this.url = url;
+            request = Post(url, form);
+        }
+
+        private static async Task<byte[]> Post(string url, WWWForm form)
+        {
+            using HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
+            response.EnsureSuccessStatusCode();
+            return await response.Content.ReadAsByteArrayAsync();
+        }
+
         public string url { get; }
         public override bool keepWaiting => !request.IsCompleted;
         public bool isDone => request.IsCompleted;
         public string error => request.IsFaulted ? request.Exception.InnerException.Message : null;
         public byte[] bytes => request.IsCompletedSuccessfully ? request.Result : new byte[0];
+        public string text => System.Text.Encoding.UTF8.GetString(bytes);
 
         public Texture2D texture
         {

@@ -69,6 +69,16 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
 
+    public class InputField : Selectable
+    {
+        public string text { get; set; } = "";
+    }
+
+    public class Slider : Selectable
+    {
+        public float value { get; set; }
+    }
+
     public class Button : Selectable, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent
