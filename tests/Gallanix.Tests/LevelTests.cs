@@ -89,42 +89,10 @@ namespace Gallanix.Tests
             Assert.Equal(2, restores);
         }
 
-        private static FootprintHolder Trail(Transform parent)
-        {
-            var holder = new GameObject("Trail").AddComponent<FootprintHolder>();
-            holder.transform.SetParent(parent);
-            holder.footprintList = Enumerable.Range(0, 3).Select(i =>
-            {
-                var footprint = new GameObject("Footprint").AddComponent<Footprint>();
-                footprint.transform.SetParent(holder.transform);
-                footprint.footprint = new GameObject("Print").AddComponent<Image>();
-                footprint.footprintGlow = new GameObject("Glow").AddComponent<Image>();
-                footprint.footprint.transform.SetParent(footprint.transform);
-                footprint.footprintGlow.transform.SetParent(footprint.transform);
-                return footprint;
-            }).ToList();
-            return holder;
-        }
-
-        private static RectTransform Banner(Transform parent)
-        {
-            var banner = new GameObject("Banner", typeof(RectTransform), typeof(CanvasGroup));
-            banner.transform.SetParent(parent);
-            return (RectTransform)banner.transform;
-        }
-
         [Fact]
         public void RanAwayPanelPlaysItsSequenceAndEndsOnTheResetButton()
         {
-            var panel = Make<RanAwayPanel>(p =>
-            {
-                p.backgroundImage = new GameObject("Background").AddComponent<Image>();
-                p.monsterFootprintHolder = Trail(p.transform);
-                p.playerFootprintHolder = Trail(p.transform);
-                p.resetButton = new GameObject("Reset");
-                p.monsterBanner = Banner(p.transform);
-                p.playerBanner = Banner(p.transform);
-            }, null, typeof(CanvasGroup));
+            var panel = Make<RanAwayPanel>(WireRanAwayPanel, null, typeof(CanvasGroup));
             var group = panel.GetComponent<CanvasGroup>();
             Assert.Equal(0f, group.alpha);
             Assert.False(panel.resetButton.activeSelf);

@@ -165,7 +165,7 @@ namespace Gallanix.BattleSystem
 			StringBuilder sb = new StringBuilder();
 
 			//Add header
-			sb.Append("Character,Status,EmojiPlayed,EmojiValue,SpecialConditions,EmojiFinalValue,CurrentPower,WinProgress");
+			sb.Append("LogType,Character,Status,EmojiPlayed,EmojiValue,SpecialConditions,EmojiFinalValue,CurrentPower,WinProgress");
 			sb.Append(Environment.NewLine);
 
 			// Dequeuing empties the log, so a second export or a later SendToServer finds nothing.
@@ -173,8 +173,6 @@ namespace Gallanix.BattleSystem
 			{
 				BattleLog log = battleLog.Dequeue();
 
-				// The header has eight columns but each row has nine fields, with logType coming
-				// first.
 				string logCsvLine = String.Format(
 					"{0},{1},{2},{3},{4},{5},{6},{7},{8}",
 					log.logType,

@@ -293,10 +293,10 @@ namespace Gallanix.BattleSystem
 						}
 						else if (CheckPlayerMoveCategory(0, PlayerProductData.Category.VERBAL_ATTACK))
 						{
-							// The multiplier is the mirror of the physical one: level 5 gives 1.4,
-							// level 3 gives 1.0, level 1 gives 0.6.
-							loggerSpecialEffect += "| Verbal+MonsterLvl" + enemyToBattle.monsterData.level + " -> Mult:" + (1.4f - 0.2f * (5 - enemyToBattle.monsterData.level)) + " |";
-							player.AddModifier(new Modifier("VrbAtkLvl", Modifier.ModifierType.Multiply, 1.4f - 0.2f * (5 - enemyToBattle.monsterData.level)));
+							// The multiplier is the mirror of the physical one: level 1 gives 1.4,
+							// level 3 gives 1.0, level 5 gives 0.6.
+							loggerSpecialEffect += "| Verbal+MonsterLvl" + enemyToBattle.monsterData.level + " -> Mult:" + (1.4f - 0.2f * (enemyToBattle.monsterData.level - 1)) + " |";
+							player.AddModifier(new Modifier("VrbAtkLvl", Modifier.ModifierType.Multiply, 1.4f - 0.2f * (enemyToBattle.monsterData.level - 1)));
 						}
 
 						//Card special interactions to null

@@ -57,6 +57,7 @@ namespace UnityEngine.UI
     public class Image : Graphic
     {
         public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
     }
 
     public class Text : Graphic
