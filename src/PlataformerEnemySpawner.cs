@@ -52,6 +52,15 @@ public class PlataformerEnemySpawner : MonoBehaviour
         }
     }
 
+    private Gallanix.GameManager GameManagerObj
+    {
+        get
+        {
+            GameObject gameManager = GameObject.FindWithTag("GameManager");
+            return gameManager != null ? gameManager.GetComponent<Gallanix.GameManager>() : null;
+        }
+    }
+
     private void Awake()
     {
         // Reteive the level chunk id that is assign to the level chunk by the manager
@@ -80,6 +89,10 @@ public class PlataformerEnemySpawner : MonoBehaviour
             // spawner never spawns.
             LevelChunkManagerObj.OnChunkTeleportationEnter += HandleChunkTeleportation;
         }
+        if (GameManagerObj != null)
+        {
+            GameManagerObj.OnBattleEnded += HandleBattleEnded;
+        }
     }
 
     private void OnDisable()
@@ -87,6 +100,10 @@ public class PlataformerEnemySpawner : MonoBehaviour
         if (LevelChunkManagerObj != null)
         {
             LevelChunkManagerObj.OnChunkTeleportationEnter -= HandleChunkTeleportation;
+        }
+        if (GameManagerObj != null)
+        {
+            GameManagerObj.OnBattleEnded -= HandleBattleEnded;
         }
     }
     #endregion

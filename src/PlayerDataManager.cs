@@ -395,13 +395,12 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
 
     public bool AreLevelPicturesEnabled(int levelNumber)
     {
-        // Level n reads character n + 1; for "0110" level 1 reads index 2, '1', so it is enabled.
         // Throws if levelPicturesEnabled is null.
-        if (levelPicturesEnabled.Length <= levelNumber + 1)
+        if (levelPicturesEnabled.Length <= levelNumber)
         {
             return false;
         }
 
-        return levelPicturesEnabled[levelNumber + 1] == '1';
+        return levelPicturesEnabled[levelNumber] == '1';
     }
 }

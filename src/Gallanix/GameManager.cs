@@ -20,7 +20,7 @@ namespace Gallanix
         /// <summary>
         /// Brings the battle up and starts it against the monster the spawner put in the level.
         /// </summary>
-        public void SwitchToBattle(MonsterData monsterData, MonoBehaviour spawner)
+        public void SwitchToBattle(MonsterData monsterData, PlataformerEnemySpawner spawner)
         {
             inBattle = true;
             battleManager.gameObject.SetActive(true);

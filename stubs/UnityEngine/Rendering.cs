@@ -54,6 +54,16 @@ namespace UnityEngine
         public int pixelHeight { get; set; } = 1080;
         public Rect pixelRect => new Rect(0, 0, pixelWidth, pixelHeight);
         public RenderTexture targetTexture { get; set; }
+        public float fieldOfView { get; set; } = 60f;
+
+        /// <summary>Perspective projection along the camera's forward axis; z is the depth.</summary>
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Vector3 p = transform.InverseTransformPoint(position);
+            float height = p.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+            float width = height * pixelWidth / pixelHeight;
+            return new Vector3((p.x / width + 1f) * 0.5f, (p.y / height + 1f) * 0.5f, p.z);
+        }
     }
 
     public static class Graphics

@@ -1,9 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
-using TelneRen.Animation;
 using TelneRen.UserInput;
 using TelneRen.Utils;
-using TelneRen.Physics;
 using UnityEngine.SceneManagement;
 using System;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Audio;
 using TelneRen.Utils;
 using TelneRen.Audio;
-using TelneRen.Enums;
 
 namespace Gallanix.PlatformSystem
 {

@@ -4,7 +4,6 @@ using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using TelneRen.Utils;
 using TelneRen.Audio;
-using TelneRen.Enums;
 
 namespace Gallanix.PlatformSystem
 {

@@ -6,7 +6,6 @@ using TelneRen.Utils;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
-using Killable = Gallanix.PlatformSystem.Killable;
 
 namespace Gallanix.PlatformSystem
 {

@@ -147,7 +147,7 @@ namespace TelneRen.Audio
         /// Plays without setting a position, so the source stays wherever the pooled instance
         /// already is.
         /// </summary>
-        public void PlayAudioClip(AudioClip clip, AudioSourceOption[] options = null)
+        public void PlayAudioClip(AudioClip clip, params AudioSourceOption[] options)
         {
             // Three arguments only match the positional overload; null means no position is
             // applied.

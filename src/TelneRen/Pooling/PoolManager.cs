@@ -57,6 +57,17 @@ namespace TelneRen.Pooling
         }
 
         /// <summary>
+        /// Spawns the instance at the given position and rotation, for the object that owns it.
+        /// </summary>
+        public PooledObject SpawnAt(PooledObject prefab, Vector3 position, Quaternion rotation, Transform parent, GameObject owner)
+        {
+            PooledObject instance = Spawn(prefab, parent);
+            instance.transform.position = position;
+            instance.transform.rotation = rotation;
+            return instance;
+        }
+
+        /// <summary>
         /// An instance already in its pool is left as it is.
         /// </summary>
         public void Despawn(PooledObject instance)
