@@ -197,6 +197,9 @@ namespace Spine.Unity
     public class SkeletonRenderer : MonoBehaviour
     {
         public SkeletonDataAsset skeletonDataAsset;
+        /// <summary>The starting animation.</summary>
+        public string AnimationName;
+        public bool loop;
         [NonSerialized] private Skeleton skeleton;
         [NonSerialized] private AnimationState state;
 
@@ -213,7 +216,17 @@ namespace Spine.Unity
                 return skeleton;
             }
         }
-        public AnimationState AnimationState => state ??= new AnimationState(skeletonDataAsset.GetSkeletonData(false));
+        /// <summary>Plays the starting animation, when one is set, on track 0.</summary>
+        public AnimationState AnimationState
+        {
+            get
+            {
+                if (state != null) return state;
+                state = new AnimationState(skeletonDataAsset.GetSkeletonData(false));
+                if (!string.IsNullOrEmpty(AnimationName)) state.SetAnimation(0, AnimationName, loop);
+                return state;
+            }
+        }
 
         private void Update()
         {

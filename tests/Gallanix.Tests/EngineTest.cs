@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using Gallanix.BattleSystem;
+using Spine.Unity;
+using TelneRen.Spine;
+using TelneRen.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -78,6 +82,65 @@ namespace Gallanix.Tests
             p.resetButton = new GameObject("Reset");
             p.monsterBanner = Banner(p.transform);
             p.playerBanner = Banner(p.transform);
+        }
+
+        protected static T Child<T>(Transform parent, string name = null) where T : Component
+        {
+            var go = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
+            go.transform.SetParent(parent, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        protected static SpineAnimationPlayer Animations(Transform parent, params string[] names)
+        {
+            var player = Child<SpineAnimationPlayer>(parent);
+            var skeleton = Child<SkeletonAnimation>(player.transform);
+            skeleton.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+            string animations = string.Join(",", (names.Length > 0 ? names : new[] { "Idle", "Attack", "Error", "Grow", "Damage", "Death" })
+                .Select(a => $"\"{a}\":{{\"bones\":{{\"root\":{{\"scale\":[{{\"time\":0.5}}]}}}}}}"));
+            skeleton.skeletonDataAsset.skeletonJSON = new TextAsset("{\"animations\":{" + animations + "}}");
+            skeleton.AnimationName = "Idle";
+            return player;
+        }
+
+        /// <summary>Builds the level's battle objects under one inactive root, then wakes them, as a scene load would.</summary>
+        protected static GameManager BuildBattle()
+        {
+            var root = new GameObject("Level");
+            root.SetActive(false);
+            GameManager game = Child<GameManager>(root.transform);
+            game.tag = "GameManager";
+            BattleManager battle = Child<BattleManager>(root.transform);
+            game.battleManager = battle;
+            battle.enemy = Child<Enemy>(battle.transform);
+            battle.enemy.gameObject.AddComponent<AudioSource>();
+            battle.player = Child<Gallanix.BattleSystem.Player>(battle.transform);
+            battle.player.gameObject.AddComponent<AudioSource>();
+            BattlePanel panel = battle.battlePanel = Child<BattlePanel>(battle.transform);
+            var area = panel.emojiSelectionArea = Child<EmojiSelectionArea>(panel.transform);
+            area.emojiDisplay = Child<RectTransform>(area.transform, "Display").gameObject;
+            area.decorator = Child<RectTransform>(area.transform, "Decorator");
+            panel.playerSpeechBubble = Child<SpeechBubble>(panel.transform);
+            panel.playerSpeechBubble.emojiImage = Child<Image>(panel.playerSpeechBubble.transform);
+            panel.enemySpeechBubble = Child<SpeechBubble>(panel.transform);
+            panel.enemySpeechBubble.emojiImage = Child<Image>(panel.enemySpeechBubble.transform);
+            panel.playerCharacterInfo = Child<CharacterInfo>(panel.transform);
+            panel.playerCharacterInfo.powerBar = Child<Image>(panel.playerCharacterInfo.transform);
+            panel.enemyCharacterInfo = Child<CharacterInfo>(panel.transform);
+            panel.enemyCharacterInfo.powerBar = Child<Image>(panel.enemyCharacterInfo.transform);
+            panel.playerAnimationPlayer = Animations(panel.transform);
+            panel.enemyAnimationPlayer = Animations(panel.transform);
+            panel.enemyImage = Child<Image>(panel.transform);
+            panel.battleWonPanel = Child<PanelBase>(root.transform, "Won");
+            panel.battleWonPanel.startsHidden = true;
+            panel.battleLostPanel = Child<PanelBase>(root.transform, "Lost");
+            panel.battleLostPanel.startsHidden = true;
+            panel.ranAwayPanel = Child<RanAwayPanel>(root.transform);
+            panel.ranAwayPanel.gameObject.AddComponent<CanvasGroup>();
+            WireRanAwayPanel(panel.ranAwayPanel);
+            root.SetActive(true);
+            EngineHost.Step(0.01f);
+            return game;
         }
 
         protected static AudioClip Clip(string name, float seconds) =>
