@@ -3,6 +3,7 @@ using System.Linq;
 using Gallanix.BattleSystem;
 using Gallanix.LabSystem;
 using Gallanix.PlatformSystem;
+using Gallanix.ServerComms;
 using TelneRen.Gameplay;
 using TelneRen.Pooling;
 using TelneRen.Spine;
@@ -126,6 +127,144 @@ namespace Gallanix.Tests
             player.SendMessage("Attack");
             EngineHost.Run(0.05f);
             Near(Vector3.right, tongue.weaponRotationHolder.transform.forward);
+        }
+
+        private static IngredientData Ingredient(string id) => IngredientManager.Instance.GetIngredientFromID(id, true);
+        private static IngredientBubble[] Bubbles() => Object.FindObjectsOfType<IngredientBubble>();
+
+        private static PooledObject Prefab<T>(System.Action<T> setup = null, params System.Type[] extra) where T : Component
+        {
+            T prefab = Make(setup, null, extra.Append(typeof(PooledObject)).ToArray());
+            prefab.gameObject.SetActive(false);
+            return prefab.GetComponent<PooledObject>();
+        }
+
+        /// <summary>A spawner of bubbles that despawn after 4 s, with the top bar and camera a level has.</summary>
+        private static IngredientBubbleSpawner BubbleSpawner()
+        {
+            new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
+            var topBar = Make<TopBarPanel>(t =>
+            {
+                t.tag = "TopBar";
+                t.mixerButton = Child<Button>(t.transform);
+                t.mixerButton.GetComponent<RectTransform>().anchoredPosition = new Vector2(300f, 40f);
+                t.pauseButton = Child<Button>(t.transform);
+            }, null, typeof(RectTransform));
+            PooledObject bubble = Prefab<IngredientBubble>(b =>
+            {
+                (b.minDespawnTime, b.maxDespawnTime, b.amplitudeMaxX, b.angleSpeedMaxX) = (4f, 4f, 2f, 90f);
+                b.ingredientSpriteRenderer = Child<SpriteRenderer>(b.transform);
+                b.bubbleSpriteRenderer = Child<SpriteRenderer>(b.transform);
+                b.bubblePopEffect = Prefab<Transform>();
+                b.bubblePopAudioClip = Clip("pop", 0.2f);
+                b.collectedIngredientPObj = Prefab<CollectedIngredient>(null, typeof(RectTransform), typeof(Image));
+            }, typeof(Rigidbody));
+            return Make<IngredientBubbleSpawner>(s => (s.ingredientBubble, s.angleSpread, s.initialExplosionForce, s.ingredientGeneralYSpeed) = (bubble, 90f, 100f, 1f));
+        }
+
+        [Fact]
+        public void MonstersPlayTheirHitThenBreakDropBubblesAndHide()
+        {
+            SceneManager.LoadScene("Level-2");
+            IngredientBubbleSpawner spawner = BubbleSpawner();
+            AudioClip hit = Clip("hit", 1f);
+            EmotionMonster Monster(bool oneOfEach, params string[] pool) => Make<EmotionMonster>(m =>
+            {
+                m.GetComponent<Killable>().maxHealth = 2;
+                m.animationTarget = Animations(m.transform, "Idle", "Break");
+                m.ingredientPool = pool.Select(Ingredient).ToList();
+                (m.spawnMinCount, m.spawnMaxCount, m.forceOneOfEachSpawn, m.ingredientSpawner, m.hitClip, m.deathClip) = (2, 4, oneOfEach, spawner, hit, hit);
+            }, null, typeof(BoxCollider));
+            var damager = Make<Damager>(d => d.damage = 1);
+            EngineHost.Step(0.01f);
+            string[] Drops() => Bubbles().Select(b => b.ingredientSpriteRenderer.sprite.name).OrderBy(n => n).ToArray();
+
+            EmotionMonster monster = Monster(false, "ingredient_5");
+            EngineHost.Step(0.01f);
+            damager.SendMessage("OnTriggerEnter", monster.GetComponent<BoxCollider>());
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip == hit && s.isPlaying);
+            Assert.Empty(Bubbles());
+            damager.SendMessage("OnTriggerEnter", monster.GetComponent<BoxCollider>());
+            Assert.True(monster.killed);
+            Assert.Equal("Break", monster.animationTarget.currentAnimationName);
+            Assert.InRange(Bubbles().Length, 2, 4);
+            Assert.All(Drops(), name => Assert.Equal("lemon", name));
+            EngineHost.Run(0.7f);
+            Assert.False(monster.gameObject.activeSelf);
+
+            Monster(true, "ingredient_1", "ingredient_2", "ingredient_3").SpawnIngredients();
+            Assert.Equal(new[] { "pepper", "salt", "sugar" }, Drops().Where(n => n != "lemon"));
+            EngineHost.Run(5f);
+            Monster(false).SpawnIngredients();
+            Assert.All(Drops(), name => Assert.Contains(name, new[] { "sugar", "pepper", "honey" }));
+        }
+
+        [Fact]
+        public void BubblesDriftBlinkDespawnAndPopIntoTheInventory()
+        {
+            IngredientBubbleSpawner spawner = BubbleSpawner();
+            Player player = MakePlayer(new Vector3(50f, 0f, 0f));
+            var tongue = Box(new Vector3(50f, 0f, 0f), Vector3.one, tag: "Tongue", parent: player.transform);
+            var sugar = new List<IngredientData> { Ingredient("ingredient_1") };
+            EngineHost.Step(0.01f);
+
+            spawner.SpawnIngredientsRandom(1, sugar);
+            IngredientBubble bubble = Bubbles().Single();
+            EngineHost.Run(1f);
+            Assert.True(Vector3.Distance(spawner.transform.position, bubble.transform.position) > 0.5f);
+            Assert.True(bubble.bubbleSpriteRenderer.enabled);
+            var seen = new HashSet<bool>();
+            for (int i = 0; i < 100; i++)
+            {
+                EngineHost.Step(1f / 60f);
+                seen.Add(bubble.bubbleSpriteRenderer.enabled);
+            }
+            Assert.Equal(2, seen.Count);
+            EngineHost.Run(1.4f);
+            Assert.False(bubble.gameObject.activeSelf);
+
+            foreach (Collider collector in new Collider[] { player.CachedCollider, tongue })
+            {
+                spawner.SpawnIngredientsRandom(1, sugar);
+                bubble = Bubbles().Single();
+                EngineHost.Run(0.6f);
+                bubble.SendMessage("OnTriggerEnter", collector);
+                Assert.False(bubble.gameObject.activeSelf);
+                var icon = Object.FindObjectOfType<CollectedIngredient>();
+                Assert.Equal("TopBar", icon.transform.parent.tag);
+                EngineHost.Run(1.2f);
+                Assert.False(icon.gameObject.activeSelf);
+            }
+            Assert.Equal(2, PlayerDataManager.Instance.GetIngredientCount(sugar[0]));
+        }
+
+        [Fact]
+        public void CoinsAndDrawingsAreCollected()
+        {
+            StartServer();
+            SceneManager.LoadScene("Level-2");
+            Player player = MakePlayer(Vector3.zero);
+            SaveStateManager.Instance.PlayerSessionData.userId = 1;
+            T Collectible<T>(System.Action<T> setup = null) where T : Component =>
+                Make<T>(c => { Child<SpriteRenderer>(c.transform); setup?.Invoke(c); });
+            var coin = Collectible<Coin>(c => (c.value, c.collectedClip) = (5, Clip("coin", 0.2f)));
+            coin.SendMessage("OnTriggerEnter", player.CachedCollider);
+            Assert.Equal(5, PlayerDataManager.Instance.CurrencyAmount);
+            Assert.False(coin.gameObject.activeSelf);
+            Assert.False(coin.GetComponentInChildren<SpriteRenderer>(true).enabled);
+
+            var drawings = Make<Drawing>(d => (d.startsHidden, d.levelDrawings) = (true, Enumerable.Range(0, 3).Select(i => Child<Image>(d.transform).gameObject).ToArray()));
+            EngineHost.Step(0.01f);
+            Collectible<DrawingCollectible>().SendMessage("OnTriggerEnter", player.CachedCollider);
+            Assert.Equal("001", SaveStateManager.Instance.PlayerSessionData.levelPicturesEnabled);
+            Assert.Equal(new[] { false, false, true }, drawings.levelDrawings.Select(d => d.activeSelf));
+            Assert.Contains("\"levelPicturesEnabled\":\"001\"", PlayerPrefs.GetString("gallanix.savestate.1"));
+
+            Assert.True(Connect());
+            SceneManager.LoadScene("Level-0");
+            Collectible<DrawingCollectible>().SendMessage("OnTriggerEnter", MakePlayer(Vector3.zero).CachedCollider);
+            SessionArgs session = ServerSession(s => s.ServerSave.Contains("\"levelPicturesEnabled\":\"101\""));
+            Assert.Equal(session.LastServerSaveTime, SaveStateManager.Instance.PlayerSessionData.lastSaveTime);
         }
     }
 }
