@@ -266,5 +266,132 @@ namespace Gallanix.Tests
             SessionArgs session = ServerSession(s => s.ServerSave.Contains("\"levelPicturesEnabled\":\"101\""));
             Assert.Equal(session.LastServerSaveTime, SaveStateManager.Instance.PlayerSessionData.lastSaveTime);
         }
+
+        /// <summary>Three chunks 100 apart, each with ground and an entrance, under the tagged level manager.</summary>
+        private static LevelChunksManager Level(Player player, params CheckPoint[] checkpoints)
+        {
+            var manager = Make<LevelChunksManager>(m =>
+            {
+                m.tag = "LevelManager";
+                m.player = player.transform;
+                m.levelChunks = Enumerable.Range(0, 3).Select(i =>
+                {
+                    var chunk = new GameObject("Chunk" + i).AddComponent<LevelChunk>();
+                    chunk.levelChunkId = i;
+                    Box(new Vector3(100f * i, 0f, 0f), new Vector3(40f, 1f, 2f), parent: chunk.transform);
+                    chunk.entrance = new GameObject("Entrance").transform;
+                    chunk.entrance.SetParent(chunk.transform);
+                    chunk.entrance.position = new Vector3(100f * i, 2f, 0f);
+                    return chunk;
+                }).ToList();
+            });
+            manager.gameObject.AddComponent<CheckPointsManager>().checkpoints = checkpoints;
+            return manager;
+        }
+
+        [Fact]
+        public void ACheckpointIsSavedAndTheLevelRestartsAtIt()
+        {
+            SceneManager.LoadScene("Level-1");
+            CheckPoint Checkpoint() => Make<CheckPoint>(c => (c.id, c.transform.position) = (7, new Vector3(205f, 1f, 0f)));
+            CheckPoint checkpoint = Checkpoint();
+            Player player = MakePlayer(new Vector3(0f, 30f, 0f));
+            LevelChunksManager level = Level(player, checkpoint);
+            EngineHost.Run(0.5f);
+            Assert.Equal(0, level.CurrentChunk);
+            level.MovePlayerToChunk(2);
+            EngineHost.Run(0.3f);
+            checkpoint.SendMessage("OnTriggerEnter", player.CachedCollider);
+            SaveStateManager.CheckpointInfo saved = SaveStateManager.Instance.PlayerSessionData.checkPointDict["Level-1"];
+            Assert.Equal(("Level-1", 2, 7), (saved.sceneName, saved.chunkIndex, saved.checkPointId));
+
+            SceneManager.LoadScene("Level-1");
+            player = MakePlayer(Vector3.zero);
+            level = Level(player, Checkpoint());
+            EngineHost.Step(0.01f);
+            Assert.Equal(new[] { false, false, true }, level.levelChunks.Select(c => c.gameObject.activeSelf));
+            Near(new Vector3(205f, 7f, 0f), player.transform.position);
+        }
+
+        [Fact]
+        public void TriggersSendThePlayerThroughACupAndAwardTheTutorialsIngredients()
+        {
+            Player player = MakePlayer(new Vector3(0f, 1.5f, 0f));
+            LevelChunksManager level = Level(player);
+            var camera = Make<GameCamera>(c =>
+            {
+                (c.tag, c.target, c.followSpeed) = ("MainCamera", player.transform, 5f);
+                var fade = c.gameObject.AddComponent<FadeTransition>();
+                (fade.transitionId, fade.transitionMaterial, fade.transitionInDuration, fade.transitionOutDuration) = ("FADE", new Material(Shader.Find("Fade")), 0.5f, 0.5f);
+                c.cameraTransition = fade;
+            }, null, typeof(Camera));
+            var cup = Make<CupTransporter>(c => c.chunks = new List<LevelChunk> { level.levelChunks[1] });
+            Collider cupCollider = Box(Vector3.zero, Vector3.one, tag: "Cup", parent: cup.transform);
+            EngineHost.Run(0.5f);
+
+            player.SendMessage("OnTriggerEnter", cupCollider);
+            EngineHost.Run(0.2f);
+            Assert.True(camera.IsTransitioning());
+            Assert.Equal(0, level.CurrentChunk);
+            EngineHost.Run(1f);
+            Assert.False(camera.IsTransitioning());
+            Assert.Equal(1, level.CurrentChunk);
+            Assert.Equal(100f, camera.transform.position.x, 1);
+
+            IngredientData sugar = Ingredient("ingredient_1"), salt = Ingredient("ingredient_2");
+            PlayerDataManager.Instance.AddIngredient(salt, 2);
+            var panel = Make<MojiMixTutorialPanel>(p => (p.tag, p.startsHidden) = ("TutorialPanel", true));
+            var tutorial = Make<AwardMissingIngredients>(a => (a.tag, a.ingredients) = ("Tutorial", new List<IngredientData> { sugar, salt }), null, typeof(BoxCollider));
+            EngineHost.Step(0.01f);
+            player.SendMessage("OnTriggerEnter", tutorial.GetComponent<Collider>());
+            EngineHost.Step(0.01f);
+            Assert.Equal((1, 2), (PlayerDataManager.Instance.GetIngredientCount(sugar), PlayerDataManager.Instance.GetIngredientCount(salt)));
+            Assert.Equal(1f, panel.CachedCanvasGroup.alpha);
+            Assert.False(tutorial);
+        }
+
+        [Fact]
+        public void SpawnersSpawnUnusedKindsAndTheBattleTheyStartEndsWithTheirEnemyGone()
+        {
+            GameManager game = BuildBattle();
+            Player player = MakePlayer(new Vector3(0f, 1.5f, 0f));
+            LevelChunksManager level = Level(player);
+            MonsterData monster = MonsterManager.Instance.GetMonstersByBestiaryPage(1)[1];
+            PooledObject[] kinds = Enumerable.Range(0, 2).Select(i => Prefab<PlaformingCharacter>(c =>
+            {
+                (c.monsterData, c.name) = (monster, "Kind" + i);
+                Animations(c.transform, "Idle", "Grow");
+            }, typeof(AudioSource))).ToArray();
+            PlataformerEnemySpawner Spawner() => Make<PlataformerEnemySpawner>(s => (s.tag, s.enemyPrefabs) = ("EnemySpawner", kinds), level.levelChunks[0].transform, typeof(BoxCollider));
+            PlataformerEnemySpawner first = Spawner(), second = Spawner();
+            PlaformingCharacter[] Enemies() => Object.FindObjectsOfType<PlaformingCharacter>();
+
+            EngineHost.Step(0.01f);
+            level.MovePlayerToChunk(0);
+            EngineHost.Run(0.3f);
+            Assert.True(first.enemySpawned && second.enemySpawned);
+            Assert.Equal(new[] { "Kind0(Clone)", "Kind1(Clone)" }, Enemies().Select(e => e.name).OrderBy(n => n));
+            EngineHost.Run(2f);
+            Assert.All(Enemies(), e => Assert.Equal(Vector3.one, e.transform.localScale));
+
+            level.OnChunkTeleportationEnter(level, new LevelChunksManager.ChunkTeleportationArgs(2));
+            Assert.Empty(Enemies());
+            Assert.False(first.GetComponent<Collider>().enabled);
+            level.OnChunkTeleportationEnter(level, new LevelChunksManager.ChunkTeleportationArgs(0));
+            PlaformingCharacter enemy = Enemies().Single(e => Vector3.Distance(e.transform.position, first.transform.position) < 0.1f && e.refSpawner == first);
+
+            player.SendMessage("OnTriggerEnter", first.GetComponent<Collider>());
+            EngineHost.Run(1f);
+            Assert.False(player.canControl);
+            Assert.True(enemy.transform.localScale.x > 1f);
+            EngineHost.Run(1.2f);
+            Assert.True(game.IsCurrentlyInBattle());
+            Assert.Same(monster, game.battleManager.enemy.monsterData);
+
+            game.BackToPlataforming();
+            Assert.False(enemy.gameObject.activeSelf);
+            Assert.True(second.enemySpawned);
+            Assert.True(player.canControl);
+        }
     }
 }
