@@ -266,7 +266,7 @@ public class GameActor : MonoBehaviour
             {
                 _targetNode--;
             }
-            _currentNodePosition = _pathManager.generalPath.path[_targetNode];
+            _currentNodePosition = _onStagePath ? _pathManager.generalPath.path[_targetNode] : actorPath.path[_targetNode];
         }
     }
 

@@ -271,7 +271,7 @@ namespace Gallanix
                     _targetNode--;
                 }
                 
-                _currentNodePosition = _pathManager.generalPath.path[_targetNode];
+                _currentNodePosition = _onStagePath ? _pathManager.generalPath.path[_targetNode] : actorPath.path[_targetNode];
             }
         }
 

@@ -393,5 +393,102 @@ namespace Gallanix.Tests
             Assert.True(second.enemySpawned);
             Assert.True(player.canControl);
         }
+
+        private static PathManager.ActorPath Path(params float[] xs) => new PathManager.ActorPath { path = xs.Select(x => new Vector3(x, 1.5f, 0f)).ToList() };
+
+        private static GameActor Actor(float x, bool loop, bool pingPong, bool jump = false) => Make<GameActor>(a =>
+        {
+            a.transform.position = new Vector3(x, 1.5f, 0f);
+            a.emotimonster = a.gameObject.AddComponent<EmotionMonster>();
+            a.motionSet = new GameActor.ActorMotionSet { speed = 5f, jumpForce = 8f };
+            a.pathSet = new GameActor.ActorPathSet { usePath = true, pathDirrection = loop, pingPong = pingPong, distanceToNode = 0.5f, jumpOnNode = jump };
+        }, null, typeof(CharacterController));
+
+        private static float[] Track(Component mover, float seconds, System.Func<Vector3, float> read)
+        {
+            var samples = new List<float>();
+            for (int i = 0; i < seconds * 10; i++)
+            {
+                EngineHost.Run(0.1f);
+                samples.Add(read(mover.transform.position));
+            }
+            return samples.ToArray();
+        }
+
+        [Fact]
+        public void ActorsFollowTheirPathsChaseOrPatrol()
+        {
+            Box(Vector3.zero, new Vector3(600f, 1f, 2f));
+            Make<PathManager>(p => (p.stagePaths, p.generalPath) = (new List<PathManager.ActorPath> { Path(0f, 10f, 5f), Path(200f, 210f) }, Path(0f, 100f, 190f)));
+            GameActor loop = Actor(0f, true, false), pingPong = Actor(0f, false, true, true);
+            EngineHost.Run(1f);
+            var looped = new List<float>();
+            float[] pingPonged = Track(pingPong, 3f, p => { looped.Add(loop.transform.position.x); return p.x; });
+            Assert.True(looped.Min() < 1.5f && looped.Max() > 9f);
+            Assert.True(pingPonged.Min() > 5f && pingPonged.Count(x => x > 9f) >= 2);
+            loop.emotimonster.killed = true;
+            float stopped = loop.transform.position.x;
+            float[] jumps = Track(pingPong, 2f, p => p.y);
+            Assert.True(jumps.Max() > 2.5f);
+            Assert.Equal(stopped, loop.transform.position.x);
+
+            GameActor detour = Actor(-10f, true, false);
+            detour.pathSet.pathNumber = 1;
+            float[] route = Track(detour, 50f, p => p.x);
+            Assert.InRange(route.Min(), -10.5f, 0.5f);
+            Assert.True(route.Max() > 205f);
+            Assert.True(route.SkipWhile(x => x < 190f).All(x => x > 185f));
+
+            new GameObject("GameManager", typeof(GameManager)).tag = "GameManager";
+            var player = new GameObject("Hero") { tag = "Player" }.transform;
+            player.position = new Vector3(30f, 10f, 0f);
+            var ghost = Make<GameGhost>(g =>
+            {
+                g.transform.position = new Vector3(0f, 1.5f, 0f);
+                g.motionSet = new GameGhost.ActorMotionSet { speedX = 5f, speedY = 5f };
+                g.pathSet = new GameGhost.ActorPathSet { usePath = true, pathDirrection = true, distanceToNode = 0.5f };
+            }, null, typeof(CharacterController));
+            EngineHost.Run(2f);
+            Assert.True(ghost.transform.position.x > 5f && ghost.transform.position.y > 2f);
+            player.position = new Vector3(500f, 1.5f, 0f);
+            ghost.transform.position = new Vector3(0f, 1.5f, 0f);
+            float[] patrol = Track(ghost, 5f, p => p.x);
+            Assert.InRange(patrol.Max(), 9f, 11f);
+
+            var floor = Box(new Vector3(100f, 20f, 0f), Vector3.one);
+            floor.transform.localScale = new Vector3(10f, 1f, 2f);
+            var walker = Make<EnemyNoFall>(e => (e.transform.position, e.enemySpeed) = (new Vector3(100f, 21.5f, 0f), 3f), null, typeof(CharacterController));
+            float[] walk = Track(walker, 10f, p => p.x);
+            Assert.All(walk, x => Assert.InRange(x, 95f, 105f));
+            Assert.True(walk.Max() > 104f && walk.Min() < 96f);
+        }
+
+        [Fact]
+        public void IngredientsSwingAndMonsterAreasPopTheirMonster()
+        {
+            var swing = Make<IngredientRotation>(r => (r.angleMin, r.angleMax, r.rotationDurationMin, r.rotationDurationMax) = (30f, 30f, 1f, 1f));
+            EngineHost.Step(0.01f);
+            Assert.Equal(330f, swing.transform.eulerAngles.z, 0);
+            EngineHost.Run(1f);
+            Assert.Equal(30f, swing.transform.eulerAngles.z, 0);
+            EngineHost.Run(1f);
+            Assert.Equal(330f, swing.transform.eulerAngles.z, 0);
+            swing.StopRotation();
+            EngineHost.Run(0.5f);
+            Assert.Equal(0f, swing.transform.eulerAngles.z);
+
+            MonsterData monster = MonsterManager.Instance.GetMonstersByBestiaryPage(3)[0];
+            var area = Make<MonsterArea>(a => (a.monsterData, a.monsterSprite) = (monster, Child<SpriteRenderer>(a.transform)));
+            EngineHost.Step(0.01f);
+            Assert.Same(monster.sprite, area.monsterSprite.sprite);
+            Assert.False(area.monsterSprite.enabled);
+            area.StartCoroutine(area.ActivateMonsterCoroutine());
+            Assert.True(area.monsterSprite.enabled);
+            Assert.Equal(3f, area.monsterSprite.transform.localPosition.y);
+            EngineHost.Run(2.5f);
+            Assert.Equal(0f, area.monsterSprite.transform.localPosition.y);
+            Assert.Equal(Vector3.one, area.monsterSprite.transform.localScale);
+            Assert.False(area.enabled);
+        }
     }
 }
