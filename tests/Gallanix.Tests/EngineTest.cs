@@ -76,10 +76,10 @@ namespace Gallanix.Tests
 
         protected static void WireRanAwayPanel(RanAwayPanel p)
         {
-            p.backgroundImage = new GameObject("Background").AddComponent<Image>();
+            p.backgroundImage = Child<Image>(p.transform);
             p.monsterFootprintHolder = Trail(p.transform);
             p.playerFootprintHolder = Trail(p.transform);
-            p.resetButton = new GameObject("Reset");
+            p.resetButton = Child<RectTransform>(p.transform).gameObject;
             p.monsterBanner = Banner(p.transform);
             p.playerBanner = Banner(p.transform);
         }
@@ -141,6 +141,21 @@ namespace Gallanix.Tests
             root.SetActive(true);
             EngineHost.Step(0.01f);
             return game;
+        }
+
+        protected static Gallanix.LabSystem.LabPanel Lab(Gallanix.LabSystem.ProductPanel products = null)
+        {
+            var item = new GameObject("Item", typeof(RectTransform), typeof(Image), typeof(Button));
+            new GameObject("Count", typeof(Text)).transform.SetParent(item.transform);
+            var shelf = Make<Gallanix.LabSystem.IngredientPanel>(s => { s.itemPrefab = item; s.itemHolder = s.transform; });
+            var lid = new GameObject("Lid");
+            return Make<Gallanix.LabSystem.LabPanel>(l =>
+            {
+                (l.ingredentPanel, l.productPanel) = (shelf, products);
+                l.mixers = new[] { new GameObject("Mixer1").AddComponent<Image>(), new GameObject("Mixer2").AddComponent<Image>() };
+                l.trashcanButton = new GameObject("Trash").AddComponent<Button>();
+                l.trashcan = Make<Trashcan>(t => t.trashcanLid = lid);
+            });
         }
 
         protected static AudioClip Clip(string name, float seconds) =>

@@ -178,21 +178,6 @@ namespace Gallanix.Tests
             Assert.True(panel.CachedAudioSource.isPlaying);
         }
 
-        private static LabPanel Lab()
-        {
-            var item = new GameObject("Item", typeof(RectTransform), typeof(Image), typeof(Button));
-            new GameObject("Count", typeof(Text)).transform.SetParent(item.transform);
-            var shelf = Make<IngredientPanel>(s => { s.itemPrefab = item; s.itemHolder = s.transform; });
-            var lid = new GameObject("Lid");
-            return Make<LabPanel>(l =>
-            {
-                l.ingredentPanel = shelf;
-                l.mixers = new[] { new GameObject("Mixer1").AddComponent<Image>(), new GameObject("Mixer2").AddComponent<Image>() };
-                l.trashcanButton = new GameObject("Trash").AddComponent<Button>();
-                l.trashcan = Make<Trashcan>(t => t.trashcanLid = lid);
-            });
-        }
-
         private static void Choose(LabPanel lab, IngredientData ingredient) =>
             lab.ingredentPanel.itemHolder.GetComponentsInChildren<Image>()
                 .First(i => i.sprite == ingredient.sprite).GetComponent<Button>().onClick.Invoke();
