@@ -9,7 +9,6 @@ namespace DG.Tweening
 {
     public enum Ease
     {
-        Unset,
         Linear,
         InSine,
         InOutSine,
@@ -35,7 +34,6 @@ namespace DG.Tweening
 
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
-    public delegate void TweenCallback();
 
     public abstract class Tween
     {
@@ -45,7 +43,6 @@ namespace DG.Tweening
         internal int loops = 1;
         internal LoopType loopType;
         internal bool started, killed;
-        internal TweenCallback onComplete;
 
         internal abstract void Begin();
         internal abstract void Apply(float position);
@@ -65,7 +62,6 @@ namespace DG.Tweening
             {
                 bool backwards = loopType == LoopType.Yoyo && Math.Max(1, loops) % 2 == 0;
                 Apply(Evaluate(backwards ? 0f : 1f));
-                onComplete?.Invoke();
                 return false;
             }
             int loop = (int)(local / duration);
@@ -180,14 +176,13 @@ namespace DG.Tweening
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) =>
             Add(null, getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t);
 
-        /// <summary>Kills the tweens of target; returns how many.</summary>
-        public static int Kill(object target, bool complete = false)
+        /// <summary>Kills the tweens of target where they are; returns how many.</summary>
+        public static int Kill(object target)
         {
             int count = 0;
             foreach (Tween tween in tweens.ToArray())
             {
                 if (tween.killed || !Equals(tween.target, target)) continue;
-                if (complete) tween.Update(float.MaxValue);
                 tween.killed = true;
                 tweens.Remove(tween);
                 count++;
@@ -201,7 +196,6 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
         public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops; t.loopType = loopType; return t; }
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static Tweener From(this Tweener t) { t.MakeFrom(); return t; }
     }
 

@@ -31,8 +31,8 @@ namespace UnityEngine
         internal static double time, unscaledTime;
         internal static float deltaTime, unscaledDeltaTime, timeScale = 1f;
 
-        internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
-        internal static readonly HashSet<string> buttonsHeld = new HashSet<string>(), buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>();
+        internal static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
+        internal static readonly HashSet<string> buttonsHeld = new HashSet<string>(), buttonsDown = new HashSet<string>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         /// <summary>Run once a frame after Update with the scaled and unscaled delta (DOTween's stand-in).</summary>
@@ -76,9 +76,7 @@ namespace UnityEngine
                 inStep = false;
                 inEndOfFrame = false;
                 keysDown.Clear();
-                keysUp.Clear();
                 buttonsDown.Clear();
-                buttonsUp.Clear();
             }
             SceneManagement.SceneManager.LoadPending();
         }
@@ -111,21 +109,21 @@ namespace UnityEngine
             time = unscaledTime = 0;
             deltaTime = unscaledDeltaTime = 0f;
             timeScale = 1f;
-            keysHeld.Clear(); keysDown.Clear(); keysUp.Clear();
-            buttonsHeld.Clear(); buttonsDown.Clear(); buttonsUp.Clear();
+            keysHeld.Clear(); keysDown.Clear();
+            buttonsHeld.Clear(); buttonsDown.Clear();
             axes.Clear();
             Random.InitState(0);
             Cleared?.Invoke();
         }
 
-        public static void SetKey(KeyCode key, bool held) => SetHeld(keysHeld, keysDown, keysUp, key, held);
-        public static void SetButton(string buttonName, bool held) => SetHeld(buttonsHeld, buttonsDown, buttonsUp, buttonName, held);
+        public static void SetKey(KeyCode key, bool held) => SetHeld(keysHeld, keysDown, key, held);
+        public static void SetButton(string buttonName, bool held) => SetHeld(buttonsHeld, buttonsDown, buttonName, held);
         public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
-        private static void SetHeld<T>(HashSet<T> held, HashSet<T> down, HashSet<T> up, T key, bool value)
+        private static void SetHeld<T>(HashSet<T> held, HashSet<T> down, T key, bool value)
         {
             if (value && held.Add(key)) down.Add(key);
-            if (!value && held.Remove(key)) up.Add(key);
+            if (!value) held.Remove(key);
         }
 
         internal static IEnumerable<GameObject> Objects() => objects.Where(o => !o.destroyed).ToArray();
@@ -329,9 +327,7 @@ namespace UnityEngine
     {
         public static float deltaTime => EngineHost.deltaTime;
         public static float unscaledDeltaTime => EngineHost.unscaledDeltaTime;
-        public static float time => (float)EngineHost.time;
         public static double timeAsDouble => EngineHost.time;
-        public static float unscaledTime => (float)EngineHost.unscaledTime;
         public static int frameCount => EngineHost.frameCount;
         public static float timeScale { get => EngineHost.timeScale; set => EngineHost.timeScale = value; }
     }
@@ -340,23 +336,20 @@ namespace UnityEngine
     {
         public static bool GetKey(KeyCode key) => EngineHost.keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => EngineHost.keysDown.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => EngineHost.keysUp.Contains(key);
-        public static bool GetButton(string buttonName) => EngineHost.buttonsHeld.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => EngineHost.buttonsDown.Contains(buttonName);
-        public static bool GetButtonUp(string buttonName) => EngineHost.buttonsUp.Contains(buttonName);
-        public static float GetAxis(string axisName) => EngineHost.axes.TryGetValue(axisName, out float v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => Mathf.Sign(GetAxis(axisName)) * Mathf.CeilToInt(Mathf.Abs(GetAxis(axisName)));
+
+        /// <summary>-1, 0 or 1, as a keyboard gives.</summary>
+        public static float GetAxisRaw(string axisName) =>
+            EngineHost.axes.TryGetValue(axisName, out float v) ? Mathf.Sign(v) * Mathf.CeilToInt(Mathf.Abs(v)) : 0f;
     }
 
     public enum KeyCode
     {
-        None,
-        Space,
-        Return,
-        Escape,
         LeftShift,
-        RightShift,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
+        I,
+        M,
+        N,
+        P
     }
 
     public static class Debug
@@ -364,10 +357,7 @@ namespace UnityEngine
         public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
-        public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
     }
 

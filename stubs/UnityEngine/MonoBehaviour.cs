@@ -24,9 +24,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public Coroutine StartCoroutine(string methodName) =>
-            StartCoroutine((IEnumerator)GetType().GetMethod(methodName, EngineHost.AnyInstance, null, Type.EmptyTypes, null).Invoke(this, null));
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.owner == this) routine.done = true;
@@ -48,10 +45,6 @@ namespace UnityEngine
             EngineHost.invokes.Add(new EngineHost.PendingInvoke { owner = this, method = methodName, time = Time.timeAsDouble + time });
 
         public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.owner == this);
-        public void CancelInvoke(string methodName) => EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => EngineHost.invokes.Exists(i => i.owner == this && i.method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction

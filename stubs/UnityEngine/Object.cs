@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        public int GetInstanceID() => instanceId;
-
         private static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
 
         public static bool operator ==(Object a, Object b)
@@ -50,15 +48,9 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.sceneName = null;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Instantiator.Clone(original, null, false, default, default);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
+        public static T Instantiate<T>(T original) where T : Object => (T)Instantiator.Clone(original, null, false);
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Instantiator.Clone(original, parent, instantiateInWorldSpace, default, default, false);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Instantiator.Clone(original, null, true, position, rotation, true);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Instantiator.Clone(original, parent, true, position, rotation, true);
-        public static Object Instantiate(Object original) => Instantiator.Clone(original, null, false, default, default);
+            (T)Instantiator.Clone(original, parent, instantiateInWorldSpace);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
@@ -177,8 +169,6 @@ namespace UnityEngine
         public static GameObject FindGameObjectWithTag(string tag) =>
             EngineHost.Objects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
 
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            EngineHost.Objects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
@@ -242,7 +232,7 @@ namespace UnityEngine
     /// <summary>Copies objects as Unity does: serialized fields only, references inside the copy pointing into the copy.</summary>
     internal static class Instantiator
     {
-        internal static Object Clone(Object original, Transform parent, bool worldSpace, Vector3 position, Quaternion rotation, bool placed = false)
+        internal static Object Clone(Object original, Transform parent, bool worldSpace)
         {
             if (original is ScriptableObject so)
             {
@@ -265,8 +255,7 @@ namespace UnityEngine
                 root.name = source.name + "(Clone)";
                 Transform rt = root.transform, st = source.transform;
                 if (parent != null) rt.SetParent(parent, worldSpace);
-                if (placed) { rt.position = position; rt.rotation = rotation; }
-                else if (parent == null) { rt.position = st.position; rt.rotation = st.rotation; }
+                else { rt.position = st.position; rt.rotation = st.rotation; }
             }
             finally
             {

@@ -31,11 +31,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
 
-        public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; values = new Dictionary<string, object>(source.values); }
-
-        public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
+        public Material(Shader shader) { name = shader.name; }
 
         public void SetColor(string propertyName, Color value) => values[propertyName] = value;
         public Color GetColor(string propertyName) => values.TryGetValue(propertyName, out object v) ? (Color)v : default;
@@ -89,7 +85,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
     }
 
     /// <summary>Alive for its duration after Play, until Stop; the time is scaled.</summary>

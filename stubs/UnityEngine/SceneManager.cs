@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public float progress { get; internal set; }
         public bool isDone { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public class ScriptableObject : Object
@@ -31,7 +30,6 @@ namespace UnityEngine.SceneManagement
     {
         public Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool IsValid() => name != null;
     }
 
     public static class SceneManager
@@ -87,7 +85,6 @@ namespace UnityEngine.SceneManagement
                     yield return null;
                     operation.progress = Mathf.Min(0.9f, operation.progress + 0.3f);
                 }
-                while (!operation.allowSceneActivation) yield return null;
                 yield return null;
                 LoadScene(sceneName);
                 operation.progress = 1f;

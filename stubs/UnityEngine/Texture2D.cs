@@ -93,7 +93,7 @@ namespace UnityEngine
         public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private readonly Task<byte[]> request;
         /// <summary>Each request has a connection of its own, as Unity's WWW.</summary>
@@ -101,7 +101,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             request = url.StartsWith("file://")
                 ? Task.FromResult(File.ReadAllBytes(url.Substring("file://".Length)))
                 : client.GetByteArrayAsync(url);
@@ -110,7 +109,6 @@ namespace UnityEngine
         /// <summary>Posts the form's fields, url-encoded.</summary>
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             request = Post(url, form);
         }
 
@@ -121,9 +119,7 @@ namespace UnityEngine
             return await response.Content.ReadAsByteArrayAsync();
         }
 
-        public string url { get; }
         public override bool keepWaiting => !request.IsCompleted;
-        public bool isDone => request.IsCompleted;
         public string error => request.IsFaulted ? request.Exception.InnerException.Message : null;
         public byte[] bytes => request.IsCompletedSuccessfully ? request.Result : new byte[0];
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
@@ -136,7 +132,5 @@ namespace UnityEngine
                 return texture.LoadImage(bytes) ? texture : null;
             }
         }
-
-        public void Dispose() { }
     }
 }

@@ -99,7 +99,6 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
     {
-        public static EventSystem current => FindObjectOfType<EventSystem>();
     }
 
     public class BaseEventData
@@ -110,7 +109,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -142,7 +140,6 @@ namespace UnityEngine.Events
     {
         private UnityAction listeners;
         public void AddListener(UnityAction call) => listeners += call;
-        public void RemoveListener(UnityAction call) => listeners -= call;
         public void RemoveAllListeners() => listeners = null;
         public void Invoke() => listeners?.Invoke();
     }
@@ -151,7 +148,6 @@ namespace UnityEngine.Events
     {
         private UnityAction<T0> listeners;
         public void AddListener(UnityAction<T0> call) => listeners += call;
-        public void RemoveListener(UnityAction<T0> call) => listeners -= call;
         public void RemoveAllListeners() => listeners = null;
         public void Invoke(T0 arg0) => listeners?.Invoke(arg0);
     }
