@@ -1,6 +1,5 @@
 // Stand-in for Unity's MonoBehaviour: coroutines, Invoke and the yield instructions, run by
 // EngineHost's frame loop in Unity's order.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,18 +1,12 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Gallanix.BattleSystem;
 using Gallanix.LabSystem;
 using Newtonsoft.Json.Linq;
-using Spine.Unity;
-using TelneRen.Spine;
-using TelneRen.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
-using BattlePlayer = Gallanix.BattleSystem.Player;
 
 namespace Gallanix.Tests
 {
