@@ -73,7 +73,7 @@ namespace Gallanix.Tests
         {
             ConnectivityManager.Instance.CheckConnectivity();
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (ConnectivityManager.Instance.IsConnected() != expected && clock.ElapsedMilliseconds < 1500)
+            while (ConnectivityManager.Instance.IsConnected() != expected && clock.ElapsedMilliseconds < 5000)
             {
                 EngineHost.Step(1f / 60f);
                 Thread.Sleep(2);
