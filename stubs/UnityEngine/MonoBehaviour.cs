@@ -28,12 +28,6 @@ namespace UnityEngine
             if (routine != null && routine.owner == this) routine.done = true;
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in EngineHost.coroutines)
-                if (c.owner == this && c.stack.Count > 0 && c.stack.ToArray()[c.stack.Count - 1] == routine) c.done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in EngineHost.coroutines)
