@@ -52,12 +52,20 @@ public class PlataformerEnemySpawner : MonoBehaviour
         }
     }
 
+    private Gallanix.GameManager _gameManagerObj;
     private Gallanix.GameManager GameManagerObj
     {
         get
         {
-            GameObject gameManager = GameObject.FindWithTag("GameManager");
-            return gameManager != null ? gameManager.GetComponent<Gallanix.GameManager>() : null;
+            if (_gameManagerObj == null)
+            {
+                GameObject gameManager = GameObject.FindWithTag("GameManager");
+                if (gameManager != null)
+                {
+                    _gameManagerObj = gameManager.GetComponent<Gallanix.GameManager>();
+                }
+            }
+            return _gameManagerObj;
         }
     }
 
