@@ -5,7 +5,7 @@ public class LevelChunk : MonoBehaviour
     public Transform entrance;
 
     /// <summary>
-    /// -1 stays until something assigns an id; spawners read it in Awake.
+    /// LevelChunksManager sets it to the chunk's index in its Awake; spawners read it in theirs.
     /// </summary>
     public int levelChunkId = -1;
 }

@@ -43,6 +43,15 @@ public class LevelChunksManager : MonoBehaviour
         }
     }
 
+    private void Awake()
+    {
+        // Each chunk's id is its index, set before the spawners inside it read it.
+        for (int i = 0; i < levelChunks.Count; i++)
+        {
+            levelChunks[i].levelChunkId = i;
+        }
+    }
+
     private void Start()
     {
         // Chunk ids are indexes into levelChunks, so the sequence covers 0..Count-1.

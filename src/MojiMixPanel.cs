@@ -123,9 +123,9 @@ public class MojiMixPanel : PanelBase
     public void HandleHide()
     {
         Debug.Log("HandleHide");
-        // Saves only outside battle. A missing GameManager makes this line throw, unlike
-        // RemovePause, which checks for null.
-        if (!GameManagerObj.IsCurrentlyInBattle())
+        // Saves only outside battle; a scene without a GameManager, such as the main menu, is not
+        // in battle.
+        if (GameManagerObj == null || !GameManagerObj.IsCurrentlyInBattle())
         {
             if (MonoSingleton<ConnectivityManager>.Instance.IsConnected())
             {

@@ -93,15 +93,13 @@ public class SaveStateManager : MonoSingleton<SaveStateManager>
     }
 
     /// <summary>
-    /// Loads the user's local save, if there is one, into the session and PlayerDataManager.
+    /// Loads the user's local save into the session and PlayerDataManager; a user without one
+    /// starts a fresh session.
     /// </summary>
     public void LoadLocally(int userId)
     {
-        if (PlayerPrefs.HasKey(SaveKey + userId))
-        {
-            playerSessionData = JsonUtility.FromJson<SessionData>(PlayerPrefs.GetString(SaveKey + userId));
-            WritePlayerData();
-        }
+        playerSessionData = PlayerPrefs.HasKey(SaveKey + userId) ? JsonUtility.FromJson<SessionData>(PlayerPrefs.GetString(SaveKey + userId)) : new SessionData();
+        WritePlayerData();
     }
 
     public void SaveToServer()

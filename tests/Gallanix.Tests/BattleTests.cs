@@ -148,7 +148,7 @@ namespace Gallanix.Tests
         {
             string[][] log = Fight(Monster(MonsterData.MonsterType.NAUGHTY, 1, 1000, "Grumble"), "emoji_1", "emoji_2");
             Assert.Equal(new[] { 18, 35 }, PlayerValues(log));
-            Assert.Equal("| Verbal+MonsterLvl1 -> Mult:1.4 |", log.Last(r => r[0] == "1")[5]);
+            Assert.Equal("| Physical+MonsterLvl1 -> Mult:0.6 |", log.First(r => r[0] == "1")[5]);
             game.BackToPlataforming();
             Fight(Monster(MonsterData.MonsterType.NAUGHTY, 5, 1000, "Grumble"), "emoji_1", "emoji_2");
             Assert.Equal(30f * 1.4f + 25f * 0.6f, battle.player.GetCurrentEnergy(), 3);
@@ -159,6 +159,14 @@ namespace Gallanix.Tests
             Assert.Equal("Crying", log[3][5]);
             Assert.Equal("| Special Lose Condition: MonsterLvl1or2+Cry+Cry |", log.Last()[5]);
             Assert.True(battle.GetPlayerLost());
+        }
+
+        [Fact]
+        public void TheVerbalMultiplierKeepsWholePointsBetweenLevels()
+        {
+            string[][] log = Fight(Monster(MonsterData.MonsterType.NAUGHTY, 2, 1000, "Grumble"), "emoji_2");
+            Assert.Equal(new[] { 30 }, PlayerValues(log));
+            Assert.Equal("| Verbal+MonsterLvl2 -> Mult:1.2 |", log.Last(r => r[0] == "1")[5]);
         }
 
         [Fact]

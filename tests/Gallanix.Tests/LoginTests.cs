@@ -131,6 +131,18 @@ namespace Gallanix.Tests
         }
 
         [Fact]
+        public void OfflineLoginWithoutALocalSaveStartsAFreshSession()
+        {
+            Assert.False(Connect(false));
+            LocalAccountManager.Instance.AddUser("lina", "daisy", 2);
+            SaveStateManager.Instance.PlayerSessionData.userName = "mira";
+            PlayerDataManager.Instance.CurrencyAmount = 12;
+
+            Login("lina", "daisy").Login();
+            Assert.Equal((2, "lina", 0), (PlayerDataManager.Instance.userId, PlayerDataManager.Instance.userName, PlayerDataManager.Instance.CurrencyAmount));
+        }
+
+        [Fact]
         public void LoginManagerAppliesTheSession()
         {
             StartServer();

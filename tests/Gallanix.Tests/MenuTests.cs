@@ -50,6 +50,19 @@ namespace Gallanix.Tests
         }
 
         [Fact]
+        public void TheLabClosesAndSavesInTheMainMenu()
+        {
+            MojiMixPanel lab = MojiMix();
+            var menu = Make<MainMenuPanel>();
+            EngineHost.Step(0.01f);
+            menu.ShowMojiMix();
+            lab.HandleHide();
+            Assert.True(PlayerPrefs.HasKey("gallanix.savestate.-1"));
+            EngineHost.Run(1.1f);
+            Assert.Equal(600f, lab.CachedRectTransform.anchoredPosition.y);
+        }
+
+        [Fact]
         public void LoggingOutAsksThenSavesDropsThePersistentUiAndLoadsLogin()
         {
             var menu = Make<MainMenuPanel>();

@@ -277,7 +277,6 @@ namespace Gallanix.Tests
                 m.levelChunks = Enumerable.Range(0, 3).Select(i =>
                 {
                     var chunk = new GameObject("Chunk" + i).AddComponent<LevelChunk>();
-                    chunk.levelChunkId = i;
                     Box(new Vector3(100f * i, 0f, 0f), new Vector3(40f, 1f, 2f), parent: chunk.transform);
                     chunk.entrance = new GameObject("Entrance").transform;
                     chunk.entrance.SetParent(chunk.transform);
@@ -392,6 +391,33 @@ namespace Gallanix.Tests
             Assert.False(enemy.gameObject.activeSelf);
             Assert.True(second.enemySpawned);
             Assert.True(player.canControl);
+        }
+
+        [Fact]
+        public void ALevelWakingAsASceneNumbersItsChunksSoTheEnteredChunksSpawnerSpawns()
+        {
+            var scene = new GameObject("Scene");
+            scene.SetActive(false);
+            Player player = MakePlayer(new Vector3(0f, 1.5f, 0f));
+            PooledObject kind = Prefab<PlaformingCharacter>(c =>
+            {
+                c.monsterData = MonsterManager.Instance.MonsterList[0];
+                Animations(c.transform, "Idle", "Grow");
+            }, typeof(AudioSource));
+            var level = Make<LevelChunksManager>(m => (m.tag, m.player, m.levelChunks) = ("LevelManager", player.transform, new List<LevelChunk>()), scene.transform);
+            PlataformerEnemySpawner[] spawners = Enumerable.Range(0, 3).Select(i =>
+            {
+                var chunk = new GameObject("Chunk" + i).AddComponent<LevelChunk>();
+                (chunk.transform.parent, chunk.entrance) = (scene.transform, chunk.transform);
+                level.levelChunks.Add(chunk);
+                return Make<PlataformerEnemySpawner>(s => (s.tag, s.enemyPrefabs) = ("EnemySpawner", new[] { kind }), chunk.transform, typeof(BoxCollider));
+            }).ToArray();
+
+            scene.SetActive(true);
+            EngineHost.Step(0.01f);
+            level.MovePlayerToChunk(2);
+            EngineHost.Run(0.3f);
+            Assert.Equal(new[] { false, false, true }, spawners.Select(s => s.enemySpawned));
         }
 
         private static PathManager.ActorPath Path(params float[] xs) => new PathManager.ActorPath { path = xs.Select(x => new Vector3(x, 1.5f, 0f)).ToList() };

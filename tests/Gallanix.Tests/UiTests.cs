@@ -184,5 +184,13 @@ namespace Gallanix.Tests
             Assert.Equal((8, 8, "Broken Texture"), (broken.width, broken.height, broken.name));
             Assert.Null(JsonConvert.DeserializeObject<Texture2D>("null", png));
         }
+
+        [Fact]
+        public void TexturesInAListAreReadBackEachFromItsOwnObject()
+        {
+            var png = new Texture2DConverter(TextureEncoding.PNG);
+            string json = JsonConvert.SerializeObject(new[] { Picture(), new Texture2D(5, 4) }, png);
+            Assert.Equal(new[] { (3, 2), (5, 4) }, JsonConvert.DeserializeObject<List<Texture2D>>(json, png).Select(t => (t.width, t.height)));
+        }
     }
 }

@@ -295,8 +295,8 @@ namespace Gallanix.BattleSystem
 						{
 							// The multiplier is the mirror of the physical one: level 1 gives 1.4,
 							// level 3 gives 1.0, level 5 gives 0.6.
-							loggerSpecialEffect += "| Verbal+MonsterLvl" + enemyToBattle.monsterData.level + " -> Mult:" + (1.4f - 0.2f * (enemyToBattle.monsterData.level - 1)) + " |";
-							player.AddModifier(new Modifier("VrbAtkLvl", Modifier.ModifierType.Multiply, 1.4f - 0.2f * (enemyToBattle.monsterData.level - 1)));
+							loggerSpecialEffect += "| Verbal+MonsterLvl" + enemyToBattle.monsterData.level + " -> Mult:" + (0.6f + 0.2f * (5 - enemyToBattle.monsterData.level)) + " |";
+							player.AddModifier(new Modifier("VrbAtkLvl", Modifier.ModifierType.Multiply, 0.6f + 0.2f * (5 - enemyToBattle.monsterData.level)));
 						}
 
 						//Card special interactions to null

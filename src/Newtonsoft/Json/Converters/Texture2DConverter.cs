@@ -94,7 +94,7 @@ namespace Newtonsoft.Json.Converters
 			Texture2DProxy proxyTexture = new Texture2DProxy();
 			
 			
-			while (reader.Read())
+			while (reader.Read() && reader.TokenType != JsonToken.EndObject)
 			{
 				if (reader.TokenType == JsonToken.PropertyName)
 				{
