@@ -137,6 +137,7 @@ namespace Gallanix.Tests
             log = Fight(Monster(MonsterData.MonsterType.GOOD, 3, 1000, "Grumble"), "emoji_2", "emoji_5", "emoji_3", "emoji_3", "emoji_3");
             Assert.Equal(new[] { "| GoodMonster + VerbalAtk -> -20 |", "| GoodMonster + [Paralyze|Cry|Help|Assert] -> 0 |", "| GoodMonster + Enable -> 35 |" },
                 log.Where(r => r[0] == "1").Take(3).Select(r => r[5]));
+            Assert.Equal(new[] { -20, 0, 35 }, PlayerValues(log).Take(3));
             Assert.Equal(-20f + 0f + 35f + 35f, battle.player.GetCurrentEnergy());
             Assert.Equal("| Special Win Condition: GoodMonster+Enablex3 |", log.Last()[5]);
             Assert.Equal(1f, panel.battleWonPanel.CachedCanvasGroup.alpha);
@@ -186,7 +187,7 @@ namespace Gallanix.Tests
             Assert.Equal(new[] { "Grumble", "Grumble", "Astonishment", "Grumble", "Astonishment", "Grumble" }, EnemyMoves(log));
             Assert.Equal(new[] { 30, 25, 0, 25 }, PlayerValues(log).Take(4));
             Assert.Equal("| Astonishment+Enable -> Positive |", log.Last(r => r[0] == "1")[5]);
-            Assert.Equal(30f + 25f + 0f + 25f - 20f, battle.player.GetCurrentEnergy());
+            Assert.Equal(30f + 25f + 0f + 25f + 20f, battle.player.GetCurrentEnergy());
             Assert.Equal(20, PlayerDataManager.Instance.CurrencyAmount);
         }
 

@@ -95,7 +95,7 @@ namespace Gallanix.BattleSystem
 				characterStatus = character.currentStatus.ToString(),
 				product = productData,
 				specialEffect = specialEffectName,
-				finalValue = finalProductValue < 0 ? productData.GetValue() : finalProductValue,
+				finalValue = finalProductValue == -1 ? productData.GetValue() : finalProductValue,
 				characterEnergy = (int)character.GetCurrentEnergy(),
 				characterEnergyProgress = character.GetEnergyProgress()
 			};
