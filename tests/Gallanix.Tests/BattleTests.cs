@@ -239,13 +239,13 @@ namespace Gallanix.Tests
             SceneManager.LoadScene("Level-0");
             BuildScene();
             EmojiSelectionArea area = panel.emojiSelectionArea;
-            Product("emoji_5").disabled = true;
+            Product("emoji_5").disabled = Product("emoji_3").disabled = true;
             var inventory = new Dictionary<ProductData, int> { [Product("emoji_1")] = 3, [Product("emoji_2")] = 2, [Product("emoji_4")] = 0, [Product("emoji_5")] = 1 };
             area.UpdateEmojiDisplay(inventory);
             EngineHost.Step(0.01f);
             Emoji[] items = area.emojiDisplay.GetComponentsInChildren<Emoji>();
-            Assert.Equal(new[] { "hug", "run" }, items.Take(2).Select(e => e.image.sprite.name).OrderBy(n => n));
-            Assert.Equal(new[] { "punch", "shout", "shout" }, items.Skip(2).Select(e => e.image.sprite.name).OrderBy(n => n));
+            Assert.Equal("run", items[0].image.sprite.name);
+            Assert.Equal(new[] { "punch", "shout", "shout" }, items.Skip(1).Select(e => e.image.sprite.name).OrderBy(n => n));
 
             var picked = new List<ProductData>();
             area.OnPlayerEmojiSelected.AddListener(picked.Add);

@@ -35,6 +35,15 @@ namespace Gallanix.Tests
         }
 
         [Fact]
+        public void ALevelWithEveryIngredientExcludedStillGivesARandomOne()
+        {
+            foreach (IngredientData ingredient in Resources.LoadAll<IngredientData>("Ingredients"))
+                ingredient.excludedInLevels = new List<bool> { true };
+            Assert.Empty(IngredientManager.Instance.GetIngredientListForLevel(1));
+            Assert.Contains(IngredientManager.Instance.GetRandomIngredientForLevel(1), IngredientManager.Instance.GetIngredientList());
+        }
+
+        [Fact]
         public void ProductManagerReadsInfiniteProductsFromTheLevelScene()
         {
             ProductManager manager = ProductManager.Instance;

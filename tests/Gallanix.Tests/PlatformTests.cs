@@ -61,7 +61,7 @@ namespace Gallanix.Tests
             Assert.Equal("Fall", Animation(player));
             EngineHost.Run(1f);
             Assert.Equal(1.5f, player.transform.position.y, 3);
-            Assert.Equal(("Land", "land"), (Animation(player), audio.clip.name));
+            Assert.Equal(("Land", "land", true), (Animation(player), audio.clip.name, audio.isPlaying));
             EngineHost.Run(1.2f);
             Assert.Equal("Idle", Animation(player));
 
@@ -95,6 +95,12 @@ namespace Gallanix.Tests
             EngineHost.SetAxis("Horizontal", -1f);
             EngineHost.Run(0.3f);
             Assert.Equal(180f, player.transform.eulerAngles.y, 3);
+
+            Box(new Vector3(-40f, -10f, 0f), new Vector3(4f, 1f, 2f));
+            Box(new Vector3(-40f, -5f, 0f), new Vector3(4f, 1f, 2f));
+            player.transform.position = new Vector3(-40f, 0f, 0f);
+            player.WakeUp();
+            Assert.Equal(new Vector3(-40f, -3.5f, 0f), player.transform.position);
         }
 
         [Fact]
@@ -379,9 +385,11 @@ namespace Gallanix.Tests
             level.OnChunkTeleportationEnter(level, new LevelChunksManager.ChunkTeleportationArgs(0));
             PlaformingCharacter enemy = Enemies().Single(e => Vector3.Distance(e.transform.position, first.transform.position) < 0.1f && e.refSpawner == first);
 
+            EngineHost.SetAxis("Horizontal", 1f);
             player.SendMessage("OnTriggerEnter", first.GetComponent<Collider>());
             EngineHost.Run(1f);
             Assert.False(player.canControl);
+            Assert.Equal(("Idle", false), (Animation(player), player.CachedAudioSource.isPlaying));
             Assert.True(enemy.transform.localScale.x > 1f);
             EngineHost.Run(1.2f);
             Assert.True(game.IsCurrentlyInBattle());
@@ -468,18 +476,21 @@ namespace Gallanix.Tests
             new GameObject("GameManager", typeof(GameManager)).tag = "GameManager";
             var player = new GameObject("Hero") { tag = "Player" }.transform;
             player.position = new Vector3(30f, 10f, 0f);
-            var ghost = Make<GameGhost>(g =>
+            GameGhost Ghost(float x, int pathNumber) => Make<GameGhost>(g =>
             {
-                g.transform.position = new Vector3(0f, 1.5f, 0f);
+                g.transform.position = new Vector3(x, 1.5f, 0f);
                 g.motionSet = new GameGhost.ActorMotionSet { speedX = 5f, speedY = 5f };
-                g.pathSet = new GameGhost.ActorPathSet { usePath = true, pathDirrection = true, distanceToNode = 0.5f };
+                g.pathSet = new GameGhost.ActorPathSet { usePath = true, pathDirrection = true, distanceToNode = 0.5f, pathNumber = pathNumber };
             }, null, typeof(CharacterController));
+            var ghost = Ghost(0f, 0);
             EngineHost.Run(2f);
             Assert.True(ghost.transform.position.x > 5f && ghost.transform.position.y > 2f);
             player.position = new Vector3(500f, 1.5f, 0f);
             ghost.transform.position = new Vector3(0f, 1.5f, 0f);
             float[] patrol = Track(ghost, 5f, p => p.x);
             Assert.InRange(patrol.Max(), 9f, 11f);
+            float[] drift = Track(Ghost(-10f, 1), 50f, p => p.x);
+            Assert.True(drift.Max() > 205f && drift.SkipWhile(x => x < 190f).All(x => x > 185f));
 
             var floor = Box(new Vector3(100f, 20f, 0f), Vector3.one);
             floor.transform.localScale = new Vector3(10f, 1f, 2f);
@@ -487,6 +498,9 @@ namespace Gallanix.Tests
             float[] walk = Track(walker, 10f, p => p.x);
             Assert.All(walk, x => Assert.InRange(x, 95f, 105f));
             Assert.True(walk.Max() > 104f && walk.Min() < 96f);
+            float resting = walker.transform.position.y;
+            walker.ApplyKnockback(new Vector3(0f, 10f, 0f));
+            Assert.InRange(Track(walker, 1f, p => p.y).Max() - resting, 0.1f, 1f);
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace Gallanix.BattleSystem
             // pickable.
             foreach (ProductData productData in ProductManager.Instance.InfiniteProducts)
             {
-                if(!emojiInventory.ContainsKey(productData) && ProductManager.Instance.IsProductInfiniteInLevel(productData))
+                if(!emojiInventory.ContainsKey(productData) && !productData.disabled && ProductManager.Instance.IsProductInfiniteInLevel(productData))
                 {
                     tempEmoji = EmojiManager.CreateEmojiFromProductData(productData);
                     tempEmoji.SetInteractable(true);
@@ -85,8 +85,7 @@ namespace Gallanix.BattleSystem
 
             for (int i = 0; i < shuffledKeys.Count; i++)
             {
-                // Disabled products are skipped here, but the infinite-only loop above does not
-                // check this flag.
+                // Disabled products are skipped here, as in the infinite-only loop above.
                 if (shuffledKeys[i].disabled == true)
                     continue;
                 // An infinite product shows a single item whatever its count; otherwise one item

@@ -80,11 +80,12 @@ namespace Gallanix.LabSystem
         }
 
         /// <summary>
-        /// Like GetRandomIngredient, this relies on a load having already happened.
+        /// Like GetRandomIngredient, this relies on a load having already happened. A level whose
+        /// list is empty gets a random ingredient from the full active list.
         /// </summary>
         public IngredientData GetRandomIngredientForLevel(int level)
         {
-            if (ingredientsPerLevelDict.ContainsKey(level))
+            if (ingredientsPerLevelDict.ContainsKey(level) && ingredientsPerLevelDict[level].Count > 0)
             {
                 return ingredientsPerLevelDict[level][Random.Range(0, ingredientsPerLevelDict[level].Count)];
             }

@@ -66,7 +66,7 @@ namespace Gallanix.PlatformSystem
         private void MoveEnemy()
         {
             // Vertical speed is carried over from the last frame so gravity builds up across
-            // frames.
+            // frames; knockback is taken back out after the move, so it is not carried over.
             VerticalVelocity = MoveVector.y;
             MoveVector = Vector3.zero;
             MoveVector = new Vector3(enemySpeed, VerticalVelocity, 0);
@@ -76,6 +76,7 @@ namespace Gallanix.PlatformSystem
             
             ApplyGravity();
             enemyController.Move(MoveVector * Time.deltaTime);
+            MoveVector -= externalVelocity;
             
         }
 

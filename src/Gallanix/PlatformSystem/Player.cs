@@ -261,7 +261,9 @@ namespace Gallanix.PlatformSystem
                         }
                         else
                             spineAimationPlayer.Play(0, "Idle", 1, true);
-                        CachedAudioSource.Stop();
+                        // Sound stops only once Idle starts, so Land and Wake Up keep theirs.
+                        if (spineAimationPlayer.currentAnimationName == "Idle")
+                            CachedAudioSource.Stop();
                     }
                     // Landing is detected as the transition from airborne last frame to grounded
                     // now; wasGrounded is updated at the end of Update.
@@ -276,6 +278,8 @@ namespace Gallanix.PlatformSystem
                 {
                     canControl = false;
                     removeControlWhenGrounded = false;
+                    // Without control the input is not read again, so the last direction is dropped.
+                    xSpeed = 0;
                 }
             }
             else if(fallSpeed < 0)
@@ -383,14 +387,15 @@ namespace Gallanix.PlatformSystem
 
         public void WakeUp()
         {
-            // Snaps the player to one unit above the first hit below it that is not its own
+            // Snaps the player to one unit above the nearest hit below it that is not its own
             // transform, within 100 units.
             RaycastHit[] casts = Physics.RaycastAll(transform.position, Vector3.down, 100);
+            Array.Sort(casts, (a, b) => a.distance.CompareTo(b.distance));
             foreach(RaycastHit hit in casts)
             {
                 if (hit.transform == transform)
                     continue;
-                transform.position = hit.point + Vector3.one;
+                transform.position = hit.point + Vector3.up;
                 break;
             }
 
