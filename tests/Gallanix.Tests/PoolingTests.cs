@@ -125,10 +125,18 @@ namespace Gallanix.Tests
             Assert.False(source.playOnAwake);
 
             EngineHost.Run(1.05f);
-            Assert.False(source.gameObject.activeSelf);
+            Assert.True(source.isPlaying);
+
+            AudioManager.Instance.PlayAudioClip(clip, Option.Pitch(0.5f));
+            AudioSource slow = Object.FindObjectsOfType<AudioSource>().Single(s => s.pitch == 0.5f);
+            EngineHost.Run(1.05f);
+            Assert.True(slow.gameObject.activeSelf);
+            EngineHost.Run(1f);
+            Assert.False(slow.gameObject.activeSelf);
 
             AudioManager.Instance.mute = true;
             AudioManager.Instance.PlayAudioClip(clip, (Option[])null);
+            source = slow;
             Assert.True(source.gameObject.activeSelf);
             Assert.Equal(1f, source.volume);
             Assert.Equal(1f, source.pitch);

@@ -49,6 +49,14 @@ namespace Gallanix.Tests
 
             Assert.Throws<ArgumentException>(() => player.Play(1, "fly"));
             Assert.Equal("walk", player.currentAnimationName);
+
+            var graphic = new GameObject("Graphic").AddComponent<SkeletonGraphic>();
+            graphic.skeletonDataAsset = Data();
+            var uiPlayer = Make<SpineAnimationPlayer>(t => graphic.transform.SetParent(t.transform));
+            uiPlayer.Play(0, "idle");
+            EngineHost.Run(0.5f);
+            Assert.Equal("idle", uiPlayer.currentAnimationName);
+            Assert.Equal(0.5f, uiPlayer.currentAnimationTime, 3);
         }
 
         [Fact]

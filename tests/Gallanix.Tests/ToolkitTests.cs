@@ -1,3 +1,4 @@
+using System.Collections;
 using TelneRen.Gameplay;
 using TelneRen.UI;
 using UnityEngine;
@@ -9,6 +10,15 @@ namespace Gallanix.Tests
 {
     public class ToolkitTests : EngineTest
     {
+        private class FadingPanel : PanelBase
+        {
+            protected override IEnumerator ShowAnimation()
+            {
+                for (CachedCanvasGroup.alpha = 0f; CachedCanvasGroup.alpha < 1f; CachedCanvasGroup.alpha += 0.25f)
+                    yield return null;
+            }
+        }
+
         private static PanelBase Panel(bool startsHidden, bool deactivateOnHide, out GameObject child)
         {
             GameObject content = child = new GameObject("Content");
@@ -49,6 +59,18 @@ namespace Gallanix.Tests
             Assert.Equal((2, 1), (hideStarted, hideEnded));
             Assert.Equal(2, showEnded);
             Assert.True(child.activeSelf);
+        }
+
+        [Fact]
+        public void HidingAPanelStopsItsShowAnimation()
+        {
+            var panel = Make<FadingPanel>(p => p.startsHidden = true);
+            EngineHost.Step(0.1f);
+            panel.Show();
+            EngineHost.Step(0.1f);
+            panel.Hide(false);
+            EngineHost.Run(0.5f);
+            Assert.Equal(0f, panel.CachedCanvasGroup.alpha);
         }
 
         [Fact]
@@ -122,6 +144,9 @@ namespace Gallanix.Tests
             Assert.True(Vector3.Distance(settled, camera.transform.position) <= 2f);
             EngineHost.Run(0.6f);
             Assert.Equal(settled, camera.transform.position);
+
+            camera.cameraTransition = null;
+            EngineHost.Step(1f / 60f);
         }
 
         [Fact]

@@ -173,9 +173,10 @@ namespace TelneRen.Audio
 
             audioSource.Play();
 
-            // The instance returns to the pool after clip.length seconds whatever the pitch or
-            // loop setting.
-            instance.Despawn(clip.length);
+            // The instance returns to the pool once the clip has played at its pitch; a looping
+            // source keeps playing.
+            if (!audioSource.loop)
+                instance.Despawn(clip.length / Mathf.Abs(audioSource.pitch));
 
         }
 

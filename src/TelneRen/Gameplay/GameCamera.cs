@@ -111,7 +111,10 @@ namespace TelneRen.Gameplay
 
         private void OnRenderImage(RenderTexture source, RenderTexture destination)
         {
-            cameraTransition.OnRenderImage(source, destination);
+            if (cameraTransition != null)
+                cameraTransition.OnRenderImage(source, destination);
+            else
+                Graphics.Blit(source, destination);
         }
 
         public void MoveToTargetImmediate()

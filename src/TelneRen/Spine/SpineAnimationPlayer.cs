@@ -52,12 +52,12 @@ namespace TelneRen.Spine
 
         public string currentAnimationName
         {
-            get { return skeletonAnimation.AnimationState.GetCurrent(trackIndex).ToString(); }
+            get { return (skeletonGraphic != null ? skeletonGraphic.AnimationState : skeletonAnimation.AnimationState).GetCurrent(trackIndex).ToString(); }
         }
 
         public float currentAnimationTime
         {
-            get { return skeletonAnimation.AnimationState.GetCurrent(trackIndex).TrackTime; }
+            get { return (skeletonGraphic != null ? skeletonGraphic.AnimationState : skeletonAnimation.AnimationState).GetCurrent(trackIndex).TrackTime; }
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace TelneRen.UI
             if (selectable != null && selectable.interactable)
             {
                 if (oneShootAudio)
-                    cachedAudioSource.PlayOneShot(audioClip, 1f);
+                    cachedAudioSource.PlayOneShot(audioClip, volume);
                 else
                 {
                     cachedAudioSource.volume = volume;

@@ -53,6 +53,7 @@ namespace TelneRen.UI
         protected bool visible;
         private Coroutine showCoroutine;
         private Coroutine hideCoroutine;
+        private Coroutine animationCoroutine;
 
         /// <summary>
         /// False while Init runs. A non-animated Show or Hide called from Init therefore raises no
@@ -104,7 +105,8 @@ namespace TelneRen.UI
             // UpdateInfo sees active children.
             if (deactivateOnHide) Activate();
             UpdateInfo();
-            // Stops a running show or hide. The stopped coroutine never raises its Ended callback.
+            // Stops a running show or hide and its animation. The stopped coroutine never raises its
+            // Ended callback.
             StopCoroutines();
             showCoroutine = StartCoroutine(ShowCoroutine(animate));
         }
@@ -115,7 +117,7 @@ namespace TelneRen.UI
 
             if (animate)
             {
-                yield return StartCoroutine(ShowAnimation());
+                yield return animationCoroutine = StartCoroutine(ShowAnimation());
             }
             else
             {
@@ -144,7 +146,7 @@ namespace TelneRen.UI
 
             if (animate)
             {
-                yield return StartCoroutine(HideAnimation());
+                yield return animationCoroutine = StartCoroutine(HideAnimation());
             }
             else
             {
@@ -208,6 +210,11 @@ namespace TelneRen.UI
             if (hideCoroutine != null)
             {
                 StopCoroutine(hideCoroutine);
+            }
+
+            if (animationCoroutine != null)
+            {
+                StopCoroutine(animationCoroutine);
             }
         }
 
