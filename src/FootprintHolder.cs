@@ -19,8 +19,8 @@ public class FootprintHolder : MonoBehaviour
 
     void Start()
     {
-        // This loop is not stored in loopCoroutine, so HideFootprints cannot stop it.
-        StartCoroutine(FootprintAnimationCoroutine());
+        // Stored in loopCoroutine, so HideFootprints can stop it.
+        loopCoroutine = StartCoroutine(FootprintAnimationCoroutine());
     }
 
     void Update()

@@ -43,7 +43,11 @@ public class Killable : MonoBehaviour
 
     public void Damage(int damage, Damager source)
     {
-        // No dead check here, so damage to a dead object fires OnDeath again.
+        // A dead object takes no more damage, so OnDeath fires once.
+        if (Dead)
+        {
+            return;
+        }
         currentHealth -= damage;
 
         if (currentHealth <= 0)

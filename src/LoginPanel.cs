@@ -69,8 +69,7 @@ public class LoginPanel : PanelBase
 
     public void Login()
     {
-        // Guards against a second attempt, but this flag is only ever set to false in the shown
-        // code.
+        // Guards against a second attempt while the server has not answered the first.
         if (loggingIn)
         {
             return;
@@ -92,6 +91,7 @@ public class LoginPanel : PanelBase
 
         if (MonoSingleton<ConnectivityManager>.Instance.IsConnected())
         {
+            loggingIn = true;
             MonoSingleton<ServerCommsManager>.Instance.GetSession(usernameField.text, passwordField.text);
         }
         else if (MonoSingleton<LocalAccountManager>.Instance.UserIdExists(usernameField.text))
@@ -178,6 +178,7 @@ public class LoginPanel : PanelBase
 
     private void GenericErrorEvent(object sender, ResponseErrorArgs args)
     {
+        loggingIn = false;
 
         // Only codes 200 to 299 produce a popup; 203 and 204 get their own text, the rest get a
         // generic one. Other codes are only logged.

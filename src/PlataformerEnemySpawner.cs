@@ -140,19 +140,21 @@ public class PlataformerEnemySpawner : MonoBehaviour
         if (!enemySpawned)
         {
             availableMonsters.Clear();
+            // The first enemy type spawns another way, so it is never picked here.
             foreach (PooledObject monster in enemyPrefabs)
             {
-                if (!SpawnedEnemies.Contains(monster))
+                if (!SpawnedEnemies.Contains(monster) && monster != enemyPrefabs[0])
                 {
                     availableMonsters.Add(monster);
                 }
             }
 
             PooledObject monsterPrefab;
-            // When every type is taken the pick is from all prefabs, allowing repeats.
+            // When every type is taken the pick is from all prefabs but the first, unless it is the
+            // only one, allowing repeats.
             if (availableMonsters.Count <= 0)
             {
-                monsterPrefab = enemyPrefabs[Random.Range(0, enemyPrefabs.Length)];
+                monsterPrefab = enemyPrefabs[Random.Range(Mathf.Min(1, enemyPrefabs.Length - 1), enemyPrefabs.Length)];
             }
             else
             {

@@ -130,8 +130,8 @@ public class SpineAvatar : OptimizedGameObject
             {
                 List<Attachment> attachments = new List<Attachment>();
                 // Reads the skin currently set, so earlier SetSlotSkin calls carry over into this
-                // one.
-                skeleton.Skin.FindAttachmentsForSlot(i, attachments);
+                // one; before any skin is set, the default skin is read.
+                (skeleton.Skin ?? skeleton.Data.DefaultSkin).FindAttachmentsForSlot(i, attachments);
                 Slot actualSlot = skeleton.Slots.Items[i];
                 foreach (var attachment in attachments)
                 {

@@ -129,13 +129,23 @@ public class TextureSerializer : ActionEvent
 		// GetSerializedString returns this file path, not the encoded data.
 		_serializedString = CreateFilename();
 		// File.WriteAllBytes does not create directories, so the gallery folder must already
-		// exist.
-		File.WriteAllBytes(_serializedString, GetTextureBytes(targetTexture));
+		// exist; a failed write or encoding is reported as an error.
+		try
+		{
+			File.WriteAllBytes(_serializedString, GetTextureBytes(targetTexture));
+		}
+		catch(Exception)
+		{
+			SetErrorState();
+			return;
+		}
 		SetDoneState();
 	}
 
 	private IEnumerator DeserializeTexture()
 	{
+		_isProcessing = true;
+
 		// Check to see if we have a texture asset for deserialization
 		if(!TextureToDisplay)
 		{
@@ -153,9 +163,11 @@ public class TextureSerializer : ActionEvent
 		WWW imageRequest = new WWW("file://" + data);
 		yield return imageRequest;
 
-		if(string.IsNullOrEmpty(imageRequest.error) && imageRequest.texture != null)
+		// Each read of imageRequest.texture makes a new texture, so it is read once.
+		Texture2D loadedTexture = null;
+		if(string.IsNullOrEmpty(imageRequest.error) && (loadedTexture = imageRequest.texture) != null)
 		{
-			TextureToDisplay.texture = imageRequest.texture;
+			TextureToDisplay.texture = loadedTexture;
 		}
 		else
 		{

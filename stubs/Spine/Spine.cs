@@ -204,18 +204,8 @@ namespace Spine.Unity
         [NonSerialized] private AnimationState state;
 
         public SkeletonDataAsset SkeletonDataAsset => skeletonDataAsset;
-        /// <summary>Starts with the default skin, as spine-unity's initial skin.</summary>
-        public Skeleton Skeleton
-        {
-            get
-            {
-                if (skeleton != null) return skeleton;
-                skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false));
-                skeleton.SetSkin(skeleton.Data.DefaultSkin);
-                skeleton.SetSlotsToSetupPose();
-                return skeleton;
-            }
-        }
+        /// <summary>Starts with no skin set, so its slots show the default skin's attachments.</summary>
+        public Skeleton Skeleton => skeleton ??= new Skeleton(skeletonDataAsset.GetSkeletonData(false));
         /// <summary>Plays the starting animation, when one is set, on track 0.</summary>
         public AnimationState AnimationState
         {

@@ -362,20 +362,20 @@ namespace Gallanix.Tests
             Player player = MakePlayer(new Vector3(0f, 1.5f, 0f));
             LevelChunksManager level = Level(player);
             MonsterData monster = MonsterManager.Instance.GetMonstersByBestiaryPage(1)[1];
-            PooledObject[] kinds = Enumerable.Range(0, 2).Select(i => Prefab<PlaformingCharacter>(c =>
+            PooledObject[] kinds = Enumerable.Range(0, 3).Select(i => Prefab<PlaformingCharacter>(c =>
             {
                 (c.monsterData, c.name) = (monster, "Kind" + i);
                 Animations(c.transform, "Idle", "Grow");
             }, typeof(AudioSource))).ToArray();
             PlataformerEnemySpawner Spawner() => Make<PlataformerEnemySpawner>(s => (s.tag, s.enemyPrefabs) = ("EnemySpawner", kinds), level.levelChunks[0].transform, typeof(BoxCollider));
-            PlataformerEnemySpawner first = Spawner(), second = Spawner();
+            PlataformerEnemySpawner first = Spawner(), second = Spawner(), third = Spawner();
             PlaformingCharacter[] Enemies() => Object.FindObjectsOfType<PlaformingCharacter>();
 
             EngineHost.Step(0.01f);
             level.MovePlayerToChunk(0);
             EngineHost.Run(0.3f);
-            Assert.True(first.enemySpawned && second.enemySpawned);
-            Assert.Equal(new[] { "Kind0(Clone)", "Kind1(Clone)" }, Enemies().Select(e => e.name).OrderBy(n => n));
+            Assert.True(first.enemySpawned && second.enemySpawned && third.enemySpawned);
+            Assert.Equal(new[] { "Kind1(Clone)", "Kind2(Clone)" }, Enemies().Select(e => e.name).Distinct().OrderBy(n => n));
             EngineHost.Run(2f);
             Assert.All(Enemies(), e => Assert.Equal(Vector3.one, e.transform.localScale));
 

@@ -141,11 +141,19 @@ namespace Gallanix.Tests
                 Assert.EndsWith("_1.png", first);
                 Assert.EndsWith("_2.png", saver.GetSerializedString());
                 Assert.True(File.Exists(first));
+                string third = first.Replace("_1.png", "_3.png");
+                Directory.CreateDirectory(third);
+                saver.SendMessage("OnClick");
+                Assert.False(saver.SerializedCorrectly() || saver.IsProcessing());
+                Directory.Delete(third);
+                saver.SendMessage("OnClick");
+                Assert.True(saver.SerializedCorrectly());
 
                 var display = new GameObject("Display").AddComponent<RawImage>();
                 var loader = Make<TextureSerializer>(s => { s.SerializerMode = TextureSerializer.Mode.Deserialize; s.TextureToDisplay = display; });
                 loader.SetStringToDeserialize(first);
                 loader.SendMessage("OnClick");
+                Assert.True(loader.IsProcessing());
                 EngineHost.Step(0.01f);
                 Assert.True(loader.SerializedCorrectly());
                 SamePixels((Texture2D)image.texture, (Texture2D)display.texture);
