@@ -43,8 +43,8 @@ public class GameActor : MonoBehaviour
 
     private Vector3 _currentNodePosition;
 
-    private bool _onStagePath;
-    private bool _stagePathDirection;
+    private bool _onGeneralPath;
+    private bool _generalPathDirection;
 
     void Awake()
     {
@@ -195,7 +195,7 @@ public class GameActor : MonoBehaviour
     /// </summary>
     void NextPathNode()
     {
-        if (!_onStagePath)
+        if (!_onGeneralPath)
         {
             if (pathSet.pingPong)
             {
@@ -243,14 +243,14 @@ public class GameActor : MonoBehaviour
             if (_targetNode == _exitNode)
             {
                 _targetNode = _resumeNode;
-                _onStagePath = false;
+                _onGeneralPath = false;
             }
-            else if (_stagePathDirection)
+            else if (_generalPathDirection)
             {
                 if (_targetNode + 1 >= _pathManager.generalPath.path.Count)
                 {
                     _targetNode--;
-                    _stagePathDirection = false;
+                    _generalPathDirection = false;
                 }
                 else
                 {
@@ -260,13 +260,13 @@ public class GameActor : MonoBehaviour
             else if (_targetNode - 1 < 0)
             {
                 _targetNode++;
-                _stagePathDirection = true;
+                _generalPathDirection = true;
             }
             else
             {
                 _targetNode--;
             }
-            _currentNodePosition = _onStagePath ? _pathManager.generalPath.path[_targetNode] : actorPath.path[_targetNode];
+            _currentNodePosition = _onGeneralPath ? _pathManager.generalPath.path[_targetNode] : actorPath.path[_targetNode];
         }
     }
 
@@ -297,7 +297,7 @@ public class GameActor : MonoBehaviour
                 distanceCheck = true;
                 _targetNode = i;
                 _lastDistance = _distance;
-                _onStagePath = false;
+                _onGeneralPath = false;
             }
         }
 
@@ -316,7 +316,7 @@ public class GameActor : MonoBehaviour
                 {
                     _targetNode = i;
                     _lastDistance = _distance;
-                    _onStagePath = true;
+                    _onGeneralPath = true;
                 }
             }
 
@@ -345,11 +345,11 @@ public class GameActor : MonoBehaviour
             // it within range.
             if (_exitNode > _targetNode)
             {
-                _stagePathDirection = true;
+                _generalPathDirection = true;
             }
             else
             {
-                _stagePathDirection = false;
+                _generalPathDirection = false;
             }
 
             _currentNodePosition = _pathManager.generalPath.path[_targetNode];

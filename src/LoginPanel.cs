@@ -98,20 +98,20 @@ public class LoginPanel : PanelBase
         {
             if (MonoSingleton<LocalAccountManager>.Instance.CheckUserLogin(usernameField.text, passwordField.text))
             {
-                LocalAccountManager.AccountData loadedState = MonoSingleton<LocalAccountManager>.Instance.GetUserAccount(usernameField.text);
-                Debug.Log("Success Logged: " + loadedState.userId);
-                MonoSingleton<SaveStateManager>.Instance.LoadLocally(loadedState.userId);
+                LocalAccountManager.AccountData account = MonoSingleton<LocalAccountManager>.Instance.GetUserAccount(usernameField.text);
+                Debug.Log("Success Logged: " + account.userId);
+                MonoSingleton<SaveStateManager>.Instance.LoadLocally(account.userId);
                 // A local save may lack a name or have a different id; the values from the account
                 // record win so both managers agree.
                 if (string.IsNullOrEmpty(MonoSingleton<SaveStateManager>.Instance.PlayerSessionData.userName))
                 {
-                    MonoSingleton<SaveStateManager>.Instance.PlayerSessionData.userName = loadedState.userName;
-                    MonoSingleton<PlayerDataManager>.Instance.userName = loadedState.userName;
+                    MonoSingleton<SaveStateManager>.Instance.PlayerSessionData.userName = account.userName;
+                    MonoSingleton<PlayerDataManager>.Instance.userName = account.userName;
                 }
-                if (MonoSingleton<SaveStateManager>.Instance.PlayerSessionData.userId != loadedState.userId)
+                if (MonoSingleton<SaveStateManager>.Instance.PlayerSessionData.userId != account.userId)
                 {
-                    MonoSingleton<SaveStateManager>.Instance.PlayerSessionData.userId = loadedState.userId;
-                    MonoSingleton<PlayerDataManager>.Instance.userId = loadedState.userId;
+                    MonoSingleton<SaveStateManager>.Instance.PlayerSessionData.userId = account.userId;
+                    MonoSingleton<PlayerDataManager>.Instance.userId = account.userId;
                 }
 				MonoSingleton<LoadingManager>.Instance.LoadLevel("StartScreen");
                 Hide();

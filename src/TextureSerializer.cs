@@ -153,14 +153,14 @@ public class TextureSerializer : ActionEvent
 			yield break;
 		}
 
-		string data = _deserializeString;
-		if(string.IsNullOrEmpty(data) || !File.Exists(data))
+		string filePath = _deserializeString;
+		if(string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
 		{
 			SetErrorState();
 			yield break;
 		}
 
-		WWW imageRequest = new WWW("file://" + data);
+		WWW imageRequest = new WWW("file://" + filePath);
 		yield return imageRequest;
 
 		// Each read of imageRequest.texture makes a new texture, so it is read once.

@@ -59,8 +59,8 @@ namespace Gallanix
 
         private Vector3 _currentNodePosition;
 
-        private bool _onStagePath;
-        private bool _stagePathDirection;
+        private bool _onGeneralPath;
+        private bool _generalPathDirection;
 
         void Awake()
         {
@@ -158,8 +158,8 @@ namespace Gallanix
 
             // Unlike the walker, motion follows the normalised 2D direction, scaled separately by
             // speedX and speedY.
-            var vector2 = target - enemy;
-            vector2 = vector2.normalized;
+            var direction = target - enemy;
+            direction = direction.normalized;
 
             if (dir > 0)
             {
@@ -170,7 +170,7 @@ namespace Gallanix
                 dir = -1f;
             }
 
-            moveVector = new Vector3(motionSet.speedX * vector2.x, motionSet.speedY * vector2.y, 0);
+            moveVector = new Vector3(motionSet.speedX * direction.x, motionSet.speedY * direction.y, 0);
 
             myTransform.localScale = new Vector3(-dir, 1, 1);
 
@@ -199,7 +199,7 @@ namespace Gallanix
         /// </summary>
         void NextPathNode()
         {
-            if (!_onStagePath)
+            if (!_onGeneralPath)
             {
                 if (pathSet.pingPong)
                 {
@@ -247,14 +247,14 @@ namespace Gallanix
                 if (_targetNode == _exitNode)
                 {
                     _targetNode = _resumeNode;
-                    _onStagePath = false;
+                    _onGeneralPath = false;
                 }
-                else if (_stagePathDirection)
+                else if (_generalPathDirection)
                 {
                     if (_targetNode + 1 >= _pathManager.generalPath.path.Count)
                     {
                         _targetNode--;
-                        _stagePathDirection = false;
+                        _generalPathDirection = false;
                     }
                     else
                     {
@@ -264,14 +264,14 @@ namespace Gallanix
                 else if (_targetNode - 1 < 0)
                 {
                     _targetNode++;
-                    _stagePathDirection = true;
+                    _generalPathDirection = true;
                 }
                 else
                 {
                     _targetNode--;
                 }
                 
-                _currentNodePosition = _onStagePath ? _pathManager.generalPath.path[_targetNode] : actorPath.path[_targetNode];
+                _currentNodePosition = _onGeneralPath ? _pathManager.generalPath.path[_targetNode] : actorPath.path[_targetNode];
             }
         }
 
@@ -300,7 +300,7 @@ namespace Gallanix
                     distanceCheck = true;
                     _targetNode = i;
                     _lastDistance = _distance;
-                    _onStagePath = false;
+                    _onGeneralPath = false;
                 }
             }
 
@@ -320,7 +320,7 @@ namespace Gallanix
                     {
                         _targetNode = i;
                         _lastDistance = _distance;
-                        _onStagePath = true;
+                        _onGeneralPath = true;
                     }
                 }
 
@@ -347,11 +347,11 @@ namespace Gallanix
 
                 if (_exitNode > _targetNode)
                 {
-                    _stagePathDirection = true;
+                    _generalPathDirection = true;
                 }
                 else
                 {
-                    _stagePathDirection = false;
+                    _generalPathDirection = false;
                 }
 
                 _currentNodePosition = _pathManager.generalPath.path[_targetNode];

@@ -22,13 +22,13 @@ namespace Gallanix.BattleSystem
 		private List<EnemyProductData> monsterMoveHistory;
 		private ProductData selection;
 		private int astonishmentBitsAward = 10;
-		private int goodMonsterEnableBits = 10;
+		private int naughtyMonsterEnableBits = 10;
 
 		private string loggerSpecialEffect;
 		private int loggerFinalVal;
 
 		private bool playerLost;
-		private bool goodMonsterEnableBitsAwarded;
+		private bool naughtyMonsterEnableBitsAwarded;
 
 		private MonsterData refMonsterData;
 
@@ -63,7 +63,7 @@ namespace Gallanix.BattleSystem
 			enemy.ResetValues();
 			playerMoveHistory.Clear();
 			monsterMoveHistory.Clear();
-			goodMonsterEnableBitsAwarded = false;
+			naughtyMonsterEnableBitsAwarded = false;
 			playerLost = false;
 		}
 
@@ -362,10 +362,10 @@ namespace Gallanix.BattleSystem
 					}
 
 					//GIVE PLAYER 10 BITS IF THIS IS THEIR FIRST TIME PLAYING AGAINST A NAUGHTY MONSTER ONLY FIRST TWO ENEMY MOVES ARE ENABLE
-					if (enemyToBattle.monsterData.type != MonsterData.MonsterType.GOOD && !goodMonsterEnableBitsAwarded && CheckPlayerMoveCategory(0, PlayerProductData.Category.ENABLE) && CheckPlayerMoveCategory(1, PlayerProductData.Category.ENABLE))
+					if (enemyToBattle.monsterData.type != MonsterData.MonsterType.GOOD && !naughtyMonsterEnableBitsAwarded && CheckPlayerMoveCategory(0, PlayerProductData.Category.ENABLE) && CheckPlayerMoveCategory(1, PlayerProductData.Category.ENABLE))
 					{
-						goodMonsterEnableBitsAwarded = true;
-						PlayerDataManager.Instance.CurrencyAmount += goodMonsterEnableBits;
+						naughtyMonsterEnableBitsAwarded = true;
+						PlayerDataManager.Instance.CurrencyAmount += naughtyMonsterEnableBits;
 					}
 
 					//Log

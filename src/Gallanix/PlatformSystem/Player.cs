@@ -302,13 +302,13 @@ namespace Gallanix.PlatformSystem
             }
             if (collider.CompareTag("Cup"))
             {
-                CupTransporter c = collider.gameObject.GetComponentInParent<CupTransporter>();
+                CupTransporter cupTransporter = collider.gameObject.GetComponentInParent<CupTransporter>();
                 // With no CupTransporter parent or no chunks listed, the player is sent to a
                 // random chunk instead.
-                if (c == null || c.chunks.Count <= 0)
+                if (cupTransporter == null || cupTransporter.chunks.Count <= 0)
                     StartCoroutine(MoveToChunkCoroutine());
                 else
-                    StartCoroutine(MoveToChunkCoroutine(c.GetRandomChunk()));
+                    StartCoroutine(MoveToChunkCoroutine(cupTransporter.GetRandomChunk()));
             }
             if (collider.CompareTag("Tutorial"))
             {

@@ -40,10 +40,10 @@ namespace UnityEngine.UI
 
             directionSign = +1;
 
-            GridLayoutGroup layout1 = content.GetComponent<GridLayoutGroup>();
+            GridLayoutGroup layout = content.GetComponent<GridLayoutGroup>();
             // A horizontal grid needs a fixed row count. Other constraints only log an error and
             // setup continues.
-            if (layout1 != null && layout1.constraint != GridLayoutGroup.Constraint.FixedRowCount)
+            if (layout != null && layout.constraint != GridLayoutGroup.Constraint.FixedRowCount)
             {
                 Debug.LogError("[LoopHorizontalScrollRect] unsupported GridLayoutGroup constraint");
             }
