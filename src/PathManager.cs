@@ -23,8 +23,7 @@ public class PathManager : MonoBehaviour
         public ActorPath()
         {
             path = new List<Vector3>();
-            Vector3 vect = Vector3.forward * 10;
-            path.Add(vect);
+            path.Add(Vector3.forward * 10);
             editorDrawPath = true;
         }
     }

@@ -185,7 +185,7 @@ public class PlataformerEnemySpawner : MonoBehaviour
             }
             enemySpawned = false;
             //Only disable collider if gameobject is on the scene because it wont find the object is returning null
-            if (this.gameObject.activeInHierarchy==true)
+            if (this.gameObject.activeInHierarchy)
             {
                 GetComponent<Collider>().enabled = false;
             }

@@ -141,11 +141,9 @@ namespace Gallanix
 
         public float DistanceToPlayer()
         {
-            float tmpDistance;
             Vector2 target = new Vector2(_player.position.x, _player.position.y);
             Vector2 enemy = new Vector2(myTransform.position.x, myTransform.position.y);
-            tmpDistance = Vector2.Distance(enemy, target);
-            return tmpDistance;
+            return Vector2.Distance(enemy, target);
         }
 
         public float FollowTarget(Vector3 targetPos)

@@ -86,7 +86,7 @@ namespace Gallanix.BattleSystem
             for (int i = 0; i < shuffledKeys.Count; i++)
             {
                 // Disabled products are skipped here, as in the infinite-only loop above.
-                if (shuffledKeys[i].disabled == true)
+                if (shuffledKeys[i].disabled)
                     continue;
                 // An infinite product shows a single item whatever its count; otherwise one item
                 // per unit, e.g. a count of 3 gives three identical items and 0 gives none.

@@ -159,7 +159,7 @@ namespace Gallanix.LabSystem
 
                     // excludedInLevels[j-1] flags level j. A null or shorter list means included;
                     // for example [false, true] excludes level 2 only.
-                    if (loadedIngredients[i].excludedInLevels != null && j <= loadedIngredients[i].excludedInLevels.Count && loadedIngredients[i].excludedInLevels[j - 1] == true)
+                    if (loadedIngredients[i].excludedInLevels != null && j <= loadedIngredients[i].excludedInLevels.Count && loadedIngredients[i].excludedInLevels[j - 1])
                     {
                         continue;
                     }

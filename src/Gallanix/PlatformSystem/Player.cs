@@ -172,7 +172,7 @@ namespace Gallanix.PlatformSystem
                 // other platforms it is left alone.
                 if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
                 {
-                    if (gameController.controllers[0].inputEnabled == false)
+                    if (!gameController.controllers[0].inputEnabled)
                     {
                         gameController.controllers[0].inputEnabled = true;
                     }

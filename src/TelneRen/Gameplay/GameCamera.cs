@@ -63,15 +63,9 @@ namespace TelneRen.Gameplay
                     positionInterpolator = new Vector3SDInterpolator(followSpeed);
                 }
 
-                return PositionInterpolator1;
+                return positionInterpolator;
             }
 
-            set => PositionInterpolator1 = value;
-        }
-
-        public Vector3SDInterpolator PositionInterpolator1
-        {
-            get => positionInterpolator;
             set => positionInterpolator = value;
         }
 

@@ -116,13 +116,12 @@ namespace TelneRen.Gameplay
 		protected IEnumerator TransitionColor(float transitionTime, Color from, Color to)
 		{
 			yield return new WaitForEndOfFrame();
-			float b = 0f;
 			for (float t = 0f; t < transitionTime; t += Time.unscaledDeltaTime)
 			{
 				// Alpha stays at 1 during the loop. The final SetColor applies the target's alpha.
 				float r = Mathf.Lerp(from.r, to.r, t / transitionTime);
 				float g = Mathf.Lerp(from.g, to.g, t / transitionTime);
-				b = Mathf.Lerp(from.b, to.b, t / transitionTime);
+				float b = Mathf.Lerp(from.b, to.b, t / transitionTime);
 				transitionMaterial.SetColor("_Color", new Color(r, g, b));
 				yield return null;
 			}
